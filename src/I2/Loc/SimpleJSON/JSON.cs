@@ -1,0 +1,12 @@
+namespace I2.Loc.SimpleJSON{
+    /// <summary>
+    /// Static entry point that forwards to JSONNode.Parse.
+    /// </summary>
+    public static class JSON
+    {
+        public static JSONNode Parse(string aJSON)
+        {
+            return JSONNode.Parse(aJSON);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace com.dravevik.general.serialization
+{
+	/// <summary>
+	/// Empty type with a default constructor only.
+	/// </summary>
+	public class SerializableGameObject
+	{
+		public SerializableGameObject()
+		{
+			
+		}
+	}
+}
