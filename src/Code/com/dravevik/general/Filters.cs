@@ -14,7 +14,8 @@ namespace Code.com.dravevik.general
     FULL = 0,
     DEMO = 1,
     SHOW_DEMO = 2,
-    KIOSK_DEMO = 3
+    KIOSK_DEMO = 3,
+    COLLECTION = 4
   }
 
   public enum HardwareTypeFilter

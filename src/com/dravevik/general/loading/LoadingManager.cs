@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using com.dravevik.general.animation.animationescape;
 using com.dravevik.general.loading.bundlehelpers;
 using com.dravevik.general.loading;
 using com.dravevik.general.promises;

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using com.dravevik.general.promises;
 using UnityEngine;
 
 namespace com.dravevik.general.resolution
@@ -77,6 +78,24 @@ namespace com.dravevik.general.resolution
         }
 		public void Init()
 		{
+            StaticCoroutinableObject.StartACoroutine(this.WatchForMonitorChange());
+        }
+
+        /// <summary>
+        /// Coroutine that runs the monitor check once a frame, for good, and starts DetectMonitorRes
+        /// on a change unless a detection is already running. The first check always reports a
+        /// change, so the first detection starts at once.
+        /// </summary>
+        private IEnumerator WatchForMonitorChange()
+        {
+            while (true)
+            {
+                if (!this._isDetectingMonitorChange && this.CheckForMonitorChange())
+                {
+                    StaticCoroutinableObject.StartACoroutine(this.DetectMonitorRes());
+                }
+                yield return null;
+            }
         }
 
         /// <summary>

@@ -1,6 +1,4 @@
-using co.za.flow.cms.asset;
 using com.dravevik.general.promises;
-using EnumFlags;
 using UnityEngine;
 
 namespace com.dravevik.general.animation.flan

@@ -98,7 +98,7 @@ namespace com.dravevik.general.animation.flan.states
       {
         for (int i = 0; i < _controllers.Length; i++)
         {
-          _controllers[i].GotoAndStop(frameLabel);
+          _controllers[i].GotoAndStop(frameLabel, FlAnController.ROOT_ID);
           _controllers[i].GotoAndPlay(1, _innerPathIDs[i]);
         }
       }

@@ -1,0 +1,26 @@
+using System.Runtime.Serialization;
+using Object = UnityEngine.Object;
+
+namespace com.dravevik.general.serialization
+{
+	/// <summary>
+	/// A scene or asset Object cannot live in a save file: only its name is written, and loading
+	/// gives back null.
+	/// </summary>
+	sealed class ObjectSerializationSurrogate : ISerializationSurrogate
+	{
+		// Method called to serialize an Object
+		public void GetObjectData(System.Object obj, SerializationInfo info, StreamingContext context)
+		{
+			Object o = (Object)obj;
+			info.AddValue("name", o.name);
+		}
+
+		// Method called to deserialize an Object
+		public System.Object SetObjectData(System.Object obj, SerializationInfo info,
+		                                   StreamingContext context, ISurrogateSelector selector)
+		{
+			return null;
+		}
+	}
+}

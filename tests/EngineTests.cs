@@ -1,0 +1,17 @@
+using UnityEngine;
+using Xunit;
+
+public class EngineTests
+{
+    [Fact]
+    public void SetFramerateAppliesItsRateOnTheFirstUpdate()
+    {
+        Engine.Reset();
+        var go = new GameObject("Framerate");
+        var setter = go.AddComponent<SetFramerate>();
+        setter.framerate = 30;
+        Assert.NotEqual(30, Application.targetFrameRate);
+        Engine.Frame();
+        Assert.Equal(30, Application.targetFrameRate);
+    }
+}
