@@ -79,18 +79,19 @@ namespace HutongGames.PlayMaker
         private const int MaxStateDepth = 1000;
 
         private readonly List<FsmState> states = new List<FsmState>();
-        private List<KeyValuePair<NamedVariable, NamedVariable>> defaultValues;
-        private bool initialized;
-        private int switchCount;
-        private int depth;
+        // Runtime state is not copied when the owner is instantiated.
+        [NonSerialized] private List<KeyValuePair<NamedVariable, NamedVariable>> defaultValues;
+        [NonSerialized] private bool initialized;
+        [NonSerialized] private int switchCount;
+        [NonSerialized] private int depth;
 
         public string Name { get; set; } = "FSM";
         public FsmVariables Variables { get; set; } = new FsmVariables();
         public FsmState[] States => states.ToArray();
         public string StartState { get; set; }
-        public FsmState ActiveState { get; private set; }
+        [field: NonSerialized] public FsmState ActiveState { get; private set; }
         public string ActiveStateName => ActiveState?.Name;
-        public bool Started { get; private set; }
+        [field: NonSerialized] public bool Started { get; private set; }
         public bool HandleLateUpdate { get; set; }
         public bool HandleOnGUI { get; set; }
         public bool RestartOnEnable { get; set; } = true;
@@ -266,9 +267,9 @@ namespace HutongGames.PlayMaker
         public GameObject Owner { get; set; }
         public FsmState State { get; set; }
         public bool Enabled { get; set; } = true;
-        public bool Finished { get; set; }
-        public bool Active { get; set; }
-        internal bool Entered { get; set; }
+        [field: NonSerialized] public bool Finished { get; set; }
+        [field: NonSerialized] public bool Active { get; set; }
+        [field: NonSerialized] internal bool Entered { get; set; }
 
         public virtual void Init(FsmState state)
         {

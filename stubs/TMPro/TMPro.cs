@@ -143,7 +143,7 @@ namespace TMPro
             if ((flags & TMP_VertexDataUpdateFlags.Colors32) != 0) m_shownColors = (Color32[])mi.colors32.Clone();
         }
 
-        public new bool IsDestroyed() => this == null;
+        public bool IsDestroyed() => this == null;
     }
 
     public class TextMeshProUGUI : TMP_Text { }

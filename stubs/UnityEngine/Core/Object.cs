@@ -26,7 +26,8 @@ namespace UnityEngine
         public int GetInstanceID() => id;
         public HideFlags hideFlags { get; set; }
 
-        static bool Alive(Object o) => (object)o != null && !o.destroyed;
+        // An object never constructed (as a save file's surrogate leaves it) has no id: it is null.
+        static bool Alive(Object o) => (object)o != null && !o.destroyed && o.id != 0;
         public static implicit operator bool(Object o) => Alive(o);
         // A destroyed object equals null, as in the engine.
         public static bool operator ==(Object a, Object b)

@@ -57,7 +57,7 @@ namespace UnityEngine
     public class Renderer : Component
     {
         Material[] _materials = new Material[0];
-        Material _instance;
+        [NonSerialized] Material _instance;
         readonly MaterialPropertyBlock _block = new MaterialPropertyBlock();
 
         public bool enabled { get; set; } = true;

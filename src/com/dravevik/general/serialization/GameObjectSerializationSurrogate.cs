@@ -5,7 +5,8 @@ namespace com.dravevik.general.serialization
 {
 	/// <summary>
 	/// A scene GameObject cannot live in a save file: only its name is written, and loading gives
-	/// back null.
+	/// back null. The formatter then keeps an empty instance the engine never created, which
+	/// reads as a missing (null) object.
 	/// </summary>
 	sealed class GameObjectSerializationSurrogate : ISerializationSurrogate
 	{
