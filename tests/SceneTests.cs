@@ -1,12 +1,12 @@
 using UnityEngine;
 using Xunit;
 
-public class EngineTests
+public class SceneTests
 {
     [Fact]
     public void SetFramerateAppliesItsRateOnTheFirstUpdate()
     {
-        Engine.Reset();
+        Host.Fresh();
         var go = new GameObject("Framerate");
         var setter = go.AddComponent<SetFramerate>();
         setter.framerate = 30;
