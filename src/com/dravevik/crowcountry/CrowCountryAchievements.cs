@@ -115,7 +115,7 @@ public class CrowCountryAchievements : MonoBehaviour
                     }
                 });
 
-            _attemptMade[id] = 9;
+            _attemptMade[id] = 10;
         }
         
     }
