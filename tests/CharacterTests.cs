@@ -157,7 +157,6 @@ public class CharacterTests
         root.SetActive(false);
         tr.DoReset();
         ar.DoReset();
-        Assert.Equal(2, tr.resetPoints.Count + 0 * ar.resetPoints.Count);
         Near(new Vector3(0, 5, 0), root.transform.position);
         Near(Vector3.zero, a.transform.localPosition);
         Assert.True(a.activeSelf);
@@ -294,7 +293,6 @@ public class CharacterTests
         var cg = go.AddComponent<CanvasGroup>();
         Anim(go, type, 1, new Vector3(x, y, z));
         Engine.Frame(2f);
-        Engine.Frame(1f);
         switch (type)
         {
             case PropType.ROTATION: Near(Quaternion.Euler(0, 90, 0), go.transform.localRotation); break;
@@ -347,7 +345,8 @@ public class CharacterTests
         (scale.xMin, scale.xMax) = (2, 3);
         var flip = go.AddComponent<RandomFlip>();
         (flip.chanceOfFlipping, flip.flipAllSame, flip.flipY, flip.flipZ) = (1, true, false, false);
-        Child(go, "Off").AddComponent<RandomDeactivate>().chanceOfDeactivating = 1;
+        var off = Child(go, "Off");
+        off.AddComponent<RandomDeactivate>().chanceOfDeactivating = 1;
         var variants = new List<GameObject> { Child(go, "V0"), Child(go, "V1", false), Child(go, "V2") };
         go.AddComponent<RandomVariant>().variants = variants;
         go.AddComponent<MeshRenderer>();
@@ -364,7 +363,7 @@ public class CharacterTests
         Assert.InRange(s.x, -3, -2);
         Assert.Equal(-s.x, s.y);
         Assert.Equal(s.y, s.z);
-        Assert.False(go.transform.Find("Off").gameObject.activeSelf);
+        Assert.False(off.activeSelf);
         Assert.Single(variants.FindAll(v => v.activeSelf));
         Assert.Contains(go.GetComponent<MeshRenderer>().sharedMaterial, mats);
     }

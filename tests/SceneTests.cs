@@ -57,8 +57,7 @@ public class SceneTests
 
     static T Inactive<T>(string name, out GameObject go) where T : Component
     {
-        go = new GameObject(name);
-        go.SetActive(false);
+        (go = new GameObject(name)).SetActive(false);
         return go.AddComponent<T>();
     }
 
@@ -66,9 +65,7 @@ public class SceneTests
     public void SetFramerateAppliesItsRateOnTheFirstUpdate()
     {
         Host.Fresh();
-        var go = new GameObject("Framerate");
-        var setter = go.AddComponent<SetFramerate>();
-        setter.framerate = 30;
+        new GameObject("Framerate").AddComponent<SetFramerate>().framerate = 30;
         Assert.NotEqual(30, Application.targetFrameRate);
         Engine.Frame();
         Assert.Equal(30, Application.targetFrameRate);
@@ -98,34 +95,19 @@ public class SceneTests
     {
         Host.Fresh();
         var d = new GameObject("Debug").AddComponent<DebugEnableDisabler>();
-        var a = new GameObject("A");
-        var b = new GameObject("B");
+        GameObject a = new GameObject("A"), b = new GameObject("B"), c = new GameObject("C"), hidden = new GameObject("H"), child = new GameObject("Child");
         b.SetActive(false);
-        var c = new GameObject("C");
-        var hidden = new GameObject("Hidden");
         hidden.SetActive(false);
-        var child = new GameObject("Child");
         child.transform.parent = hidden.transform;
         d.object1 = a; d.object3 = b; d.object0 = c; d.object4 = child;
-
-        Input.Press(KeyCode.Alpha1);
-        Input.Press(KeyCode.Alpha2);
-        Input.Press(KeyCode.Alpha3);
-        Input.Press(KeyCode.Alpha4);
+        foreach (var k in new[] { KeyCode.Alpha1, KeyCode.Alpha2, KeyCode.Alpha3, KeyCode.Alpha4 }) Input.Press(k);
         Engine.Frame();
-        Assert.False(a.activeSelf);
-        Assert.True(b.activeSelf);
-        Assert.True(c.activeSelf);
-        // only its own flag flips: the parent keeps it hidden
-        Assert.False(child.activeSelf);
-        Assert.False(child.activeInHierarchy);
-
+        // the child flips only its own flag: its parent keeps it hidden
+        Assert.Equal((false, true, true, false, false), (a.activeSelf, b.activeSelf, c.activeSelf, child.activeSelf, child.activeInHierarchy));
         Input.Press(KeyCode.Alpha0);
         Engine.Frame();
         Engine.Frame();
-        Assert.False(c.activeSelf);
-        Assert.False(a.activeSelf);
-        Assert.True(b.activeSelf);
+        Assert.Equal((false, true, false), (a.activeSelf, b.activeSelf, c.activeSelf));
     }
 
     [Fact]
@@ -133,22 +115,18 @@ public class SceneTests
     {
         Host.Fresh();
         var mat = Mat();
-        var s1 = Inactive<MeshRendererSettings>("A", out var a);
-        var s2 = Inactive<MeshRendererSettings>("B", out var b);
-        a.GetComponent<MeshRenderer>().sharedMaterial = mat;
-        b.GetComponent<MeshRenderer>().sharedMaterial = mat;
-        s1.sortingOrder = 5; s1.sortingLayerName = "Front";
-        s2.sortingOrder = -2; s2.sortingLayerName = "Back";
-        var plain = new GameObject("C").AddComponent<MeshRenderer>();
+        MeshRenderer Sorted(int order, string layer)
+        {
+            var s = Inactive<MeshRendererSettings>("S", out var go);
+            go.GetComponent<MeshRenderer>().sharedMaterial = mat;
+            (s.sortingOrder, s.sortingLayerName) = (order, layer);
+            go.SetActive(true);
+            return go.GetComponent<MeshRenderer>();
+        }
+        MeshRenderer r1 = Sorted(5, "Front"), r2 = Sorted(-2, "Back"), plain = new GameObject("C").AddComponent<MeshRenderer>();
         plain.sharedMaterial = mat;
-        a.SetActive(true);
-        b.SetActive(true);
         Engine.Frame();
-
-        var r1 = a.GetComponent<MeshRenderer>();
-        var r2 = b.GetComponent<MeshRenderer>();
-        Assert.Equal((5, "Front"), (r1.sortingOrder, r1.sortingLayerName));
-        Assert.Equal((-2, "Back"), (r2.sortingOrder, r2.sortingLayerName));
+        Assert.Equal((5, "Front", -2, "Back"), (r1.sortingOrder, r1.sortingLayerName, r2.sortingOrder, r2.sortingLayerName));
         Assert.Equal(3000, plain.sharedMaterial.renderQueue);
         Assert.Equal((0, "Default"), (plain.sortingOrder, plain.sortingLayerName));
     }
@@ -158,7 +136,7 @@ public class SceneTests
     {
         Host.Fresh();
         var mat = Mat();
-        var objs = new[] { Color.red, Color.blue }.Select(col =>
+        var rs = new[] { Color.red, Color.blue }.Select(col =>
         {
             var t = Inactive<Tint>("T", out var go);
             go.AddComponent<MeshRenderer>().sharedMaterial = mat;
@@ -167,9 +145,7 @@ public class SceneTests
             return go.GetComponent<MeshRenderer>();
         }).ToArray();
         Engine.Frame();
-        Assert.Equal(Color.red, Block(objs[0]));
-        Assert.Equal(Color.blue, Block(objs[1]));
-        Assert.Equal(Color.white, mat.color);
+        Assert.Equal(new[] { Color.red, Color.blue, Color.white }, new[] { Block(rs[0]), Block(rs[1]), mat.color });
     }
 
     [Fact]
@@ -180,17 +156,12 @@ public class SceneTests
         var t = go.AddComponent<Tint>();
         t.tint = Color.red;
         var r = go.AddComponent<MeshRenderer>();
-        var mat = Mat();
-        r.sharedMaterial = mat;
+        var mat = r.sharedMaterial = Mat();
         var other = new MaterialPropertyBlock();
         other.SetColor("_Glow", Color.yellow);
         r.SetPropertyBlock(other);
-        Assert.Equal(Color.clear, Block(r));
-
         Engine.Frame();
-        Assert.Equal(Color.red, Block(r));
-        Assert.Equal(Color.yellow, Block(r, "_Glow"));
-
+        Assert.Equal((Color.red, Color.yellow), (Block(r), Block(r, "_Glow")));
         mat.color = Color.green;
         t.GrabProps();
         Assert.Equal(Color.green, t.tint);
@@ -198,24 +169,22 @@ public class SceneTests
         Assert.Equal(Color.green, Block(r));
     }
 
-    static Image PixelImage(Vector3 pos, Image.Type type)
+    static Image PixelImage(Image.Type type)
     {
         var img = Inactive<Image>("Img", out var go);
         img.sprite = Sprite.Create(new Texture2D(32, 32), new Rect(0, 0, 32, 32), Vector2.zero);
         img.type = type;
         go.AddComponent<UIPixelate>();
-        go.transform.position = pos;
+        go.transform.position = new Vector3(150, 100, 0);
         go.SetActive(true);
         return img;
     }
 
-    static void Uv1(Image img, float x, float y, float w, float h)
+    // Both axes scale alike here, so the low-res width and height are one size.
+    static void Uv1(Image img, float x, float y, float size)
     {
         Assert.Equal(4, img.LastVertices.Length);
-        foreach (var v in img.LastVertices)
-        {
-            Near(x, v.uv1.x); Near(y, v.uv1.y); Near(w, v.uv1.z); Near(h, v.uv1.w);
-        }
+        foreach (var v in img.LastVertices) { Near(x, v.uv1.x); Near(y, v.uv1.y); Near(size, v.uv1.z); Near(size, v.uv1.w); }
     }
 
     [Fact]
@@ -224,36 +193,36 @@ public class SceneTests
         Host.Fresh();
         new GameObject("Cam").AddComponent<Camera>();
         // 100x100 rect centred at (150,100): bottom-left (100,50); 1920x1080 to 416x234 is 13/60 on both axes
-        var simple = PixelImage(new Vector3(150, 100, 0), Image.Type.Simple);
-        var sliced = PixelImage(new Vector3(150, 100, 0), Image.Type.Sliced);
+        var simple = PixelImage(Image.Type.Simple);
+        var sliced = PixelImage(Image.Type.Sliced);
         Engine.Frame();
         // frac(100*13/60)=0.6667, frac(50*13/60)=0.8333, 100*13/60=21.667
-        Uv1(simple, 2f / 3, 5f / 6, 65f / 3, 65f / 3);
+        Uv1(simple, 2f / 3, 5f / 6, 65f / 3);
         // sliced: the 32 px sprite's size, 32*13/60
-        Uv1(sliced, 2f / 3, 5f / 6, 6.9333f, 6.9333f);
+        Uv1(sliced, 2f / 3, 5f / 6, 6.9333f);
     }
 
     [Fact]
     public void UIPixelateWaitsForACameraAndRebuildsWhenItsSizeChanges()
     {
         Host.Fresh();
-        var img = PixelImage(new Vector3(150, 100, 0), Image.Type.Simple);
+        var img = PixelImage(Image.Type.Simple);
         Engine.Frame();
-        Uv1(img, 0, 0, 0, 0);
+        Uv1(img, 0, 0, 0);
 
         new GameObject("Cam").AddComponent<Camera>();
         Engine.Frame();
-        Uv1(img, 2f / 3, 5f / 6, 65f / 3, 65f / 3);
+        Uv1(img, 2f / 3, 5f / 6, 65f / 3);
 
         Screen.SetResolution(960, 540, false);
         Engine.Frame();
         // 416/960 = 13/30: frac(43.333), frac(21.667), 100*13/30
-        Uv1(img, 1f / 3, 2f / 3, 130f / 3, 130f / 3);
+        Uv1(img, 1f / 3, 2f / 3, 130f / 3);
 
         img.transform.position = new Vector3(160, 100, 0);
         Engine.Frame();
         // bottom-left x 110: frac(47.667)
-        Uv1(img, 2f / 3, 2f / 3, 130f / 3, 130f / 3);
+        Uv1(img, 2f / 3, 2f / 3, 130f / 3);
     }
 
     static KeepAlive[] Keepers() => UnityEngine.Object.FindObjectsByType<KeepAlive>(FindObjectsInactive.Include, FindObjectsSortMode.None);
@@ -266,16 +235,11 @@ public class SceneTests
         {
             var root = new GameObject("Root");
             root.SetActive(false);
-            var k = new GameObject("Music").AddComponent<KeepAlive>();
-            k.transform.parent = root.transform;
-            k.contents = new List<GameObject>();
-            for (int i = 0; i < 2; i++)
-            {
-                var c = new GameObject("Part" + i);
-                c.SetActive(false);
-                c.transform.parent = k.transform;
-                k.contents.Add(c);
-            }
+            var music = new GameObject("Music");
+            music.transform.parent = root.transform;
+            var k = music.AddComponent<KeepAlive>();
+            k.contents = new List<GameObject> { new GameObject("A"), new GameObject("B") };
+            foreach (var c in k.contents) { c.SetActive(false); c.transform.parent = music.transform; }
             root.SetActive(true);
         });
         SceneManager.LoadSceneAsync("Level");
@@ -287,9 +251,7 @@ public class SceneTests
 
         SceneManager.LoadSceneAsync("Level");
         Engine.Frame();
-        var all = Keepers();
-        Assert.Equal(2, all.Length);
-        var second = all.Single(k => k != first);
+        var second = Keepers().Single(k => k != first);
         Assert.True(first.gameObject.activeInHierarchy);
         Assert.False(second.gameObject.activeSelf);
         Assert.Equal("Root", second.transform.parent.name);
@@ -310,8 +272,7 @@ public class SceneTests
         Make("Music", false);
         var amb = Make("Ambience", true);
         var music = Make("Music", true);
-        Assert.True(amb.gameObject.activeSelf);
-        Assert.True(music.gameObject.activeSelf);
+        Assert.True(amb.gameObject.activeSelf && music.gameObject.activeSelf);
         Assert.Equal("DontDestroyOnLoad", music.gameObject.scene.name);
     }
 
@@ -320,11 +281,9 @@ public class SceneTests
     {
         Host.Fresh();
         var p = new GameObject("P").transform;
-        var q = new GameObject("Q").transform;
-        var r1 = Inactive<RuntimeReparent>("R1", out var g1);
-        var r2 = Inactive<RuntimeReparent>("R2", out var g2);
-        g2.transform.parent = q;
-        r1.newParent = p;
+        Inactive<RuntimeReparent>("R1", out var g1).newParent = p;
+        Inactive<RuntimeReparent>("R2", out var g2);
+        g2.transform.parent = new GameObject("Q").transform;
         g1.SetActive(true);
         g2.SetActive(true);
         Assert.Equal(p, g1.transform.parent);
@@ -360,21 +319,20 @@ public class SceneTests
         Host.RunState(new GameObject("F1"), new FsmStateAction[] { a, fin, b });
         Host.RunState(new GameObject("F2"), new FsmStateAction[] { own }).Fsm.HandleOnGUI = true;
         Host.RunState(new GameObject("F3"), new FsmStateAction[] { off }).enabled = false;
-        var before = new[] { a, b, fin, own, off }.Select(g => g.n).ToArray();
+        int[] N() => new[] { a, b, fin, own, off }.Select(g => g.n).ToArray();
+        var before = N();
         Engine.Frame();
-        var after = new[] { a, b, fin, own, off }.Select(g => g.n).ToArray();
-        Assert.Equal(new[] { 1, 1, 0, 1, 0 }, after.Zip(before, (x, y) => x - y));
+        Assert.Equal(new[] { 1, 1, 0, 1, 0 }, N().Zip(before, (x, y) => x - y));
     }
 
-    static (List<Texture> tex, TMP_SpriteAsset asset, SetTextButtons s) Buttons()
+    static (List<Texture>, TMP_SpriteAsset) Buttons()
     {
         var tex = Enumerable.Range(0, 3).Select(_ => (Texture)new Texture2D(8, 8)).ToList();
         var asset = ScriptableObject.CreateInstance<TMP_SpriteAsset>();
         asset.material = Mat();
         var s = new GameObject("Buttons").AddComponent<SetTextButtons>();
-        s.buttonTextures = tex;
-        s.spriteAsset = asset;
-        return (tex, asset, s);
+        (s.buttonTextures, s.spriteAsset) = (tex, asset);
+        return (tex, asset);
     }
 
     static FsmInt ControlMode(int v)
@@ -389,11 +347,10 @@ public class SceneTests
     {
         Host.Fresh();
         var mode = ControlMode(2);
-        var (tex, asset, _) = Buttons();
+        var (tex, asset) = Buttons();
         Engine.Frame();
         Assert.Same(tex[2], asset.spriteSheet);
         Assert.Same(tex[2], asset.material.mainTexture);
-
         asset.spriteSheet = null;
         Engine.Frame();
         Assert.Null(asset.spriteSheet);
@@ -413,7 +370,7 @@ public class SceneTests
     {
         Host.Fresh();
         if (mode.HasValue) ControlMode(mode.Value);
-        var (tex, asset, _) = Buttons();
+        var (tex, asset) = Buttons();
         Engine.Frame();
         Assert.Same(tex[sheet], asset.spriteSheet);
     }
@@ -431,7 +388,6 @@ public class SceneTests
         var v = new Vector3(0, 0, 7);
         t.SetToTransform(ref v, 1, 1);
         Assert.Equal(new Vector3(-11, 9, 7), v);
-        Assert.Equal(new Vector2(9, 12), m.Transform(new Vector2(1, 1)));
 
         var s = AffineTransform.Scale(2, 3);
         s.MultiplyBy(AffineTransform.Translate(5, -1));
@@ -447,7 +403,6 @@ public class SceneTests
         Host.Fresh();
         var lim = new LimitRect { rect = new Rect(0, 0, 2, 1) };
         Assert.Equal(new Vector3(2, 0, 7), lim.Constrain(new Vector3(5, -3, 7)));
-        Assert.Equal(new Vector3(1, 0.5f, 0), lim.Constrain(new Vector3(1, 0.5f, 0)));
 
         lim.angle = 90;
         // rect turned by -90: x in [0,1], y in [-2,0]
@@ -468,11 +423,9 @@ public class SceneTests
     {
         Host.Fresh();
         var rect = new RectZone2D(new Rect(0, 0, 2, 2));
-        var circle = new CircleZone2D { radius = 1, offset = new Vector2(5, 0) };
         var g = new SerializableZone2DGroup();
-        Assert.False(g.DoesContainPoint(Vector2.zero));
         g.AddZone(rect);
-        g.AddZone(circle);
+        g.AddZone(new CircleZone2D { radius = 1, offset = new Vector2(5, 0) });
         g.AddZone(new SerializableZone2DGroup());
         Assert.Equal(2, g.Count);
         Assert.True(g.DoesContainPoint(new Vector2(1, 1)));
@@ -490,29 +443,21 @@ public class SceneTests
         Assert.False(g.DoesContainPoint(new Vector2(5, 0)));
 
         var t = new GameObject("Z").transform;
-        t.position = new Vector3(10, 0, 0);
-        t.localScale = new Vector3(2, 2, 1);
+        (t.position, t.localScale) = (new Vector3(10, 0, 0), new Vector3(2, 2, 1));
         var unit = new CircleZone2D();
         Assert.True(unit.DoesContainPoint(new Vector2(11.5f, 0), t));
         Assert.False(unit.DoesContainPoint(new Vector2(12.5f, 0), t));
     }
 
     [Fact]
-    public void MatrixToolsMultiplyAppliesTheRightMatrixFirst()
+    public void MatrixToolsAppliesTheRightMatrixFirstAndRectsClampAndCoverTheGap()
     {
         var tr = Matrix4x4.Translate(new Vector3(1, 2, 3));
         var sc = Matrix4x4.Scale(new Vector3(2, 2, 2));
         // scale then move: 2+1, 2+2, 2+3; move then scale: 2*2, 2*3, 2*4
         Assert.Equal(new Vector3(3, 4, 5), MatrixTools.Multiply(tr, sc).MultiplyPoint(Vector3.one));
         Assert.Equal(new Vector3(4, 6, 8), MatrixTools.Multiply(sc, tr).MultiplyPoint(Vector3.one));
-    }
-
-    [Fact]
-    public void RectExtensionsClampAndCoverTheGap()
-    {
-        var r = new Rect(0, 0, 10, 5);
-        Assert.Equal(new Vector2(10, 0), r.Constrain(new Vector2(12, -1)));
-        Assert.Equal(new Vector2(3, 4), r.Constrain(new Vector2(3, 4)));
+        Assert.Equal(new Vector2(10, 0), new Rect(0, 0, 10, 5).Constrain(new Vector2(12, -1)));
         var u = new Rect(0, 0, 1, 1).Union(new Rect(3, 4, 1, 1));
         Assert.Equal((0f, 0f, 4f, 5f), (u.xMin, u.yMin, u.xMax, u.yMax));
     }

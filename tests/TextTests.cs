@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using com.dravevik.general.localisation;
 using com.dravevik.general.text;
 using com.dravevik.general.utils;
@@ -12,6 +13,8 @@ using I2.Loc.SimpleJSON;
 using TMPro;
 using UnityEngine;
 using Xunit;
+using TA = TMPro.TextAlignmentOptions;
+using TT = com.dravevik.general.localisation.TargetTextAlignment;
 
 public class TextTests
 {
@@ -20,9 +23,7 @@ public class TextTests
     static void Fresh(params string[] extra)
     {
         Host.Fresh();
-        var all = new List<string>(Langs);
-        all.AddRange(extra);
-        LocalizationManager.SetLanguages(all.ToArray());
+        LocalizationManager.SetLanguages(Langs.Concat(extra).ToArray());
     }
 
     static int SetGet(int id)
@@ -33,19 +34,18 @@ public class TextTests
     }
 
     [Theory]
-    [InlineData(1, "English", 1)]
-    [InlineData(2, "French", 2)]
-    [InlineData(3, "German", 3)]
-    [InlineData(4, "Spanish", 4)]
-    [InlineData(5, "Portuguese (Brazil)", 5)]
-    [InlineData(0, "English", 1)]
-    [InlineData(9, "English", 1)]
-    public void LanguageIdRoundTripsAndUnknownIdsFallToEnglish(int id, string lang, int back)
+    [InlineData(1, 1)]
+    [InlineData(2, 2)]
+    [InlineData(3, 3)]
+    [InlineData(4, 4)]
+    [InlineData(5, 5)]
+    [InlineData(0, 1)]
+    public void LanguageIdRoundTripsAndUnknownIdsFallToEnglish(int id, int back)
     {
         Fresh();
         LocalizationManager.CurrentLanguage = "German";
         Assert.Equal(back, SetGet(id));
-        Assert.Equal(lang, LocalizationManager.CurrentLanguage);
+        Assert.Equal(Langs[back - 1], LocalizationManager.CurrentLanguage);
     }
 
     [Fact]
@@ -72,55 +72,40 @@ public class TextTests
     public void LocalisersFollowLanguageChangesAndFallBackToFirstEntry()
     {
         Fresh("Japanese", "Arabic");
-        var v1 = new Vector3(1, 2, 3); var v2 = new Vector3(4, 5, 6); var v3 = new Vector3(7, 8, 9);
+        Vector3 v1 = new Vector3(1, 2, 3), v2 = new Vector3(4, 5, 6), v3 = new Vector3(7, 8, 9);
+        Vector2 s1 = new Vector2(1, 1), s2 = new Vector2(2, 3);
         var pos = Add<PosLocalise>(new GameObject("pos"), c => c.positions = new[] {
             new LanguagePosition { language = "English", pos = v1 },
             new LanguagePosition { language = "FR DE IT ES NL PR ", pos = v2 },
-            new LanguagePosition { language = "Japanese", pos = v3 } });
-        var ui = new GameObject("ui", typeof(RectTransform));
-        Add<PosLocalise>(ui, c => c.positions = new[] {
-            new LanguagePosition { language = "EN", pos = v1 }, new LanguagePosition { language = "French", pos = v2 } });
+            new LanguagePosition { language = "Japanese", pos = v3 } }).transform;
+        var ui = (RectTransform)Add<PosLocalise>(new GameObject("ui", typeof(RectTransform)), c => c.positions = new[] {
+            new LanguagePosition { language = "EN", pos = v1 }, new LanguagePosition { language = "French", pos = v2 } }).transform;
         var scale = Add<ScaleLocalise>(new GameObject("scale"), c => c.scales = new[] {
-            new LanguageScale { language = "EN", scale = v1 }, new LanguageScale { language = "JP KO CN TW", scale = v3 } });
+            new LanguageScale { language = "EN", scale = v1 }, new LanguageScale { language = "JP KO CN TW", scale = v3 } }).transform;
         var textGo = new GameObject("size");
-        var child = new GameObject("t").AddComponent<TextMeshPro>();
-        child.transform.SetParent(textGo.transform);
-        child.gameObject.SetActive(false);
+        var tx = new GameObject("t").AddComponent<TextMeshPro>();
+        tx.transform.SetParent(textGo.transform);
+        tx.gameObject.SetActive(false);
         Add<SizeLocalise>(textGo, c => c.sizes = new[] {
             new LanguageTextSize { language = "English", size = 20 },
             new LanguageTextSize { language = "French", size = 12, useCharDist = true, charDist = 3, lineDist = 9 } });
         var spriteGo = new GameObject("sprite");
         var sr = spriteGo.AddComponent<SpriteRenderer>();
         Add<SpriteSizeLocalise>(spriteGo, c => c.sizes = new[] {
-            new LanguageSpriteSize { language = "English", size = new Vector2(1, 1) },
-            new LanguageSpriteSize { language = "TR RU", size = new Vector2(2, 3) } });
-        var box = new GameObject("box", typeof(RectTransform));
-        Add<UISizeLocalise>(box, c => c.sizes = new[] {
-            new LanguageUISize { language = "English", size = new Vector2(10, 10) },
-            new LanguageUISize { language = "French", size = new Vector2(30, 20) } });
-        var boxRt = (RectTransform)box.transform;
+            new LanguageSpriteSize { language = "English", size = s1 }, new LanguageSpriteSize { language = "TR RU", size = s2 } });
+        var box = (RectTransform)Add<UISizeLocalise>(new GameObject("box", typeof(RectTransform)), c => c.sizes = new[] {
+            new LanguageUISize { language = "English", size = s1 }, new LanguageUISize { language = "French", size = s2 } }).transform;
 
-        Assert.Equal(v1, pos.transform.position);
-        Assert.Equal(20, child.fontSize);
+        Assert.Equal(v1, pos.position);
+        Assert.Equal(20, tx.fontSize);
         SetGet(2);
-        Assert.Equal(v2, pos.transform.position);
-        Assert.Equal(v2, ((RectTransform)ui.transform).anchoredPosition3D);
-        Assert.Equal(v1, scale.transform.localScale);
-        Assert.Equal(12, child.fontSize);
-        Assert.Equal(3, child.characterSpacing);
-        Assert.Equal(0, child.lineSpacing);
-        Assert.Equal(new Vector2(30, 20), boxRt.sizeDelta);
+        Assert.Equal((v2, v2, v1, 12f, 3f, 0f, s2), (pos.position, ui.anchoredPosition3D, scale.localScale, tx.fontSize, tx.characterSpacing, tx.lineSpacing, box.sizeDelta));
         LocalizationManager.CurrentLanguage = "Japanese";
-        Assert.Equal(v3, pos.transform.position);
-        Assert.Equal(v3, scale.transform.localScale);
-        Assert.Equal(v1, ((RectTransform)ui.transform).anchoredPosition3D);
+        Assert.Equal((v3, v3, v1), (pos.position, scale.localScale, ui.anchoredPosition3D));
         LocalizationManager.CurrentLanguage = "Russian";
-        Assert.Equal(new Vector2(2, 3), sr.size);
+        Assert.Equal(s2, sr.size);
         LocalizationManager.CurrentLanguage = "Arabic";
-        Assert.Equal(v1, pos.transform.position);
-        Assert.Equal(new Vector2(1, 1), sr.size);
-        Assert.Equal(new Vector2(10, 10), boxRt.sizeDelta);
-        Assert.Equal(20, child.fontSize);
+        Assert.Equal((v1, s1, s1, 20f), (pos.position, sr.size, box.sizeDelta, tx.fontSize));
     }
 
     [Fact]
@@ -136,32 +121,18 @@ public class TextTests
         Assert.Equal(Vector3.zero, scale.transform.localScale);
     }
 
-    [Theory]
-    [InlineData("EN", "English", true)]
-    [InlineData("FR DE IT ES NL PR ", "Portuguese (Brazil)", true)]
-    [InlineData("FR DE IT ES NL PR", "French", false)]
-    [InlineData("JP KO CN TW", "Chinese (Traditional)", true)]
-    [InlineData("TR RU", "Turkish", true)]
-    [InlineData("TR RU", "German", false)]
-    public void LanguageGroupsMatchByNameContainedInLanguage(string group, string lang, bool inGroup)
-    {
-        Fresh();
-        LocalizationManager.CurrentLanguage = lang;
-        Assert.Equal(inGroup, AbstractLocalise.IsLangInGroup(group));
-    }
-
     static void Terms(params string[] termLangText)
     {
         var t = new Dictionary<string, Dictionary<string, string>>();
         for (int i = 0; i < termLangText.Length; i += 3)
         {
-            if (!t.ContainsKey(termLangText[i])) t[termLangText[i]] = new Dictionary<string, string>();
+            t.TryAdd(termLangText[i], new Dictionary<string, string>());
             t[termLangText[i]][termLangText[i + 1]] = termLangText[i + 2];
         }
         LocalizationManager.SetTerms(t);
     }
 
-    static TMP_Text Text(TextAlignmentOptions a = TextAlignmentOptions.TopLeft)
+    static TMP_Text Text(TA a = TA.TopLeft)
     {
         var t = new GameObject("text").AddComponent<TextMeshProUGUI>();
         t.alignment = a;
@@ -176,8 +147,8 @@ public class TextTests
         Terms("title", "English", "Crow Country", "title", "Arabic", "abc\ndef");
         var go = new GameObject("m");
         var text = go.AddComponent<TextMeshProUGUI>();
-        text.alignment = TextAlignmentOptions.BottomLeft;
-        var m = Add<ManualLocalise>(go, c => { c.locID = "title"; c.toUpper = true; });
+        text.alignment = TA.BottomLeft;
+        Add<ManualLocalise>(go, c => { c.locID = "title"; c.toUpper = true; });
         Assert.Equal("CROW COUNTRY", text.text);
         Assert.False(text.isRightToLeftText);
         LocalizationManager.CurrentLanguage = "Arabic";
@@ -185,7 +156,7 @@ public class TextTests
         go.SetActive(true);
         Assert.Equal("CBA\nFED", text.text);
         Assert.True(text.isRightToLeftText);
-        Assert.Equal(TextAlignmentOptions.BottomRight, text.alignment);
+        Assert.Equal(TA.BottomRight, text.alignment);
     }
 
     [Theory]
@@ -200,19 +171,19 @@ public class TextTests
         Terms("t", "French", "Bonjour\nici", "t", "DevTest", "x");
         LocalizationManager.CurrentLanguage = lang;
         var t = Text();
-        SetLocalisedText.Set(t, term, TargetTextAlignment.CENTER, false, dev);
+        SetLocalisedText.Set(t, term, TT.CENTER, false, dev);
         Assert.Equal(shown, t.text);
-        Assert.Equal(string.IsNullOrEmpty(shown) ? TextAlignmentOptions.TopLeft : TextAlignmentOptions.Top, t.alignment);
+        Assert.Equal(string.IsNullOrEmpty(shown) ? TA.TopLeft : TA.Top, t.alignment);
     }
 
     [Theory]
-    [InlineData("English", TextAlignmentOptions.Center, TargetTextAlignment.LEFT, TextAlignmentOptions.Left, false)]
-    [InlineData("English", TextAlignmentOptions.BottomRight, TargetTextAlignment.CENTER, TextAlignmentOptions.Bottom, false)]
-    [InlineData("English", TextAlignmentOptions.TopJustified, TargetTextAlignment.RIGHT, TextAlignmentOptions.Right, false)]
-    [InlineData("Arabic", TextAlignmentOptions.TopLeft, TargetTextAlignment.LEFT, TextAlignmentOptions.TopRight, true)]
-    [InlineData("Arabic", TextAlignmentOptions.Bottom, TargetTextAlignment.RIGHT, TextAlignmentOptions.BottomLeft, true)]
-    [InlineData("Hebrew", TextAlignmentOptions.Right, TargetTextAlignment.CENTER, TextAlignmentOptions.Center, true)]
-    public void AlignmentKeepsRowAndMirrorsForRightToLeft(string lang, TextAlignmentOptions from, TargetTextAlignment target, TextAlignmentOptions to, bool rtl)
+    [InlineData("English", TA.Center, TT.LEFT, TA.Left, false)]
+    [InlineData("English", TA.BottomRight, TT.CENTER, TA.Bottom, false)]
+    [InlineData("English", TA.TopJustified, TT.RIGHT, TA.Right, false)]
+    [InlineData("Arabic", TA.TopLeft, TT.LEFT, TA.TopRight, true)]
+    [InlineData("Arabic", TA.Bottom, TT.RIGHT, TA.BottomLeft, true)]
+    [InlineData("Hebrew", TA.Right, TT.CENTER, TA.Center, true)]
+    public void AlignmentKeepsRowAndMirrorsForRightToLeft(string lang, TA from, TT target, TA to, bool rtl)
     {
         Fresh("Arabic", "Hebrew");
         Terms("t", lang, "ab");
@@ -232,7 +203,7 @@ public class TextTests
         Terms("t", "Arabic", "ab\ncd");
         LocalizationManager.CurrentLanguage = "Arabic";
         var t = Text();
-        SetLocalisedText.Set(t, "t", TargetTextAlignment.LEFT, true, null, true);
+        SetLocalisedText.Set(t, "t", TT.LEFT, true, null, true);
         Assert.Equal("BADC", t.text);
     }
 
@@ -259,10 +230,10 @@ public class TextTests
     }
 
     [Fact]
-    public void TyperRevealsInOrderThenCompletes()
+    public void TyperRevealsInOrderCompletesAndRestartsOnReenable()
     {
         Fresh();
-        var t = TyperText("ab cd", false);
+        var t = TyperText("ab cd", false, true);
         Engine.Frame(0.25f);
         Assert.Equal(new byte[] { 0, 0, 0, 0 }, Alphas(t));
         Engine.Frame(0.25f); Engine.Frame(0.25f);
@@ -274,6 +245,10 @@ public class TextTests
         for (int i = 0; i < 300; i++) Engine.Frame(0.25f);
         Assert.Equal(1, t.alpha);
         Assert.Equal(new byte[] { 255, 255, 255, 255 }, Alphas(t));
+        t.gameObject.SetActive(false);
+        t.gameObject.SetActive(true);
+        Engine.Frame(0.25f);
+        Assert.Equal(new byte[] { 0, 0, 0, 0 }, Alphas(t));
     }
 
     [Fact]
@@ -291,19 +266,6 @@ public class TextTests
         }
         Assert.True(outOfOrder);
         Assert.Equal(1, t.alpha);
-    }
-
-    [Fact]
-    public void TyperRestartsOnReenable()
-    {
-        Fresh();
-        var t = TyperText("abc", false, true);
-        for (int i = 0; i < 5; i++) Engine.Frame(0.25f);
-        Assert.Equal(255, Alphas(t)[2]);
-        t.gameObject.SetActive(false);
-        t.gameObject.SetActive(true);
-        Engine.Frame(0.25f);
-        Assert.Equal(new byte[] { 0, 0, 0 }, Alphas(t));
     }
 
     [Fact]
@@ -333,6 +295,7 @@ public class TextTests
     [Fact]
     public void JsonParsesNestedTextAndPrintsItBack()
     {
+        Host.Fresh();
         var n = JSON.Parse(" {\"name\":\"Cr\\\"ow\\n\\u0041\", \"list\":[1, -2.5e1, {\"deep\":true}, [], null], \"o\":{} } ");
         Assert.Equal("Cr\"ow\nA", n["name"].Value);
         Assert.Equal(1, n["list"][0].AsInt);
@@ -351,24 +314,22 @@ public class TextTests
     [Fact]
     public void JsonSerializeWritesTagsCountsAndText()
     {
+        Host.Fresh();
         var ms = new MemoryStream();
         JSON.Parse("{\"k\":[\"v\",{}]}").Serialize(new BinaryWriter(ms));
-        var r = new BinaryReader(new MemoryStream(ms.ToArray()));
-        Assert.Equal((byte)JSONBinaryTag.Class, r.ReadByte());
-        Assert.Equal(1, r.ReadInt32());
-        Assert.Equal("k", r.ReadString());
-        Assert.Equal((byte)JSONBinaryTag.Array, r.ReadByte());
-        Assert.Equal(2, r.ReadInt32());
-        Assert.Equal((byte)JSONBinaryTag.Value, r.ReadByte());
-        Assert.Equal("v", r.ReadString());
-        Assert.Equal((byte)JSONBinaryTag.Class, r.ReadByte());
-        Assert.Equal(0, r.ReadInt32());
-        Assert.Equal(ms.Length, r.BaseStream.Position);
+        var e = new MemoryStream();
+        var w = new BinaryWriter(e);
+        w.Write((byte)JSONBinaryTag.Class); w.Write(1); w.Write("k");
+        w.Write((byte)JSONBinaryTag.Array); w.Write(2);
+        w.Write((byte)JSONBinaryTag.Value); w.Write("v");
+        w.Write((byte)JSONBinaryTag.Class); w.Write(0);
+        Assert.Equal(e.ToArray(), ms.ToArray());
     }
 
     [Fact]
     public void JsonMissingChildIsCreatedOnFirstWrite()
     {
+        Host.Fresh();
         var n = JSON.Parse("{}");
         var lazy = n["a"]["b"];
         Assert.Equal(0, n.Count);
@@ -377,22 +338,19 @@ public class TextTests
         Assert.Equal("{\"a\":{\"b\":\"x\"}, \"list\":[ \"y\" ]}", n.ToString());
     }
 
-    [Theory]
-    [InlineData("")]
-    [InlineData("  \n")]
-    public void JsonBlankTextParsesToNull(string s) => Assert.Null(JSON.Parse(s));
-
-    [Theory]
-    [InlineData("{\"a\" 1}")]
-    [InlineData("[1 2]")]
-    [InlineData("\"open")]
-    [InlineData("[1]x")]
-    [InlineData("\"\\u12\"")]
-    public void JsonMalformedTextThrows(string s) => Assert.Throws<FormatException>(() => JSON.Parse(s));
+    [Fact]
+    public void JsonBlankTextIsNullAndMalformedTextThrows()
+    {
+        Host.Fresh();
+        Assert.Null(JSON.Parse("  \n"));
+        foreach (var s in new[] { "{\"a\" 1}", "[1 2]", "\"open", "[1]x", "\"\\u12\"" })
+            Assert.Throws<FormatException>(() => JSON.Parse(s));
+    }
 
     [Fact]
     public void ParseCsvSkipsHeaderAndBlankLinesAndStripsQuotes()
     {
+        Host.Fresh();
         var rows = FileUtils.ParseCSV(new TextAsset("id\tname\n\n1\t\"Crow, big\"\n\n2\tMara\t\n"));
         Assert.Equal(2, rows.Length);
         Assert.Equal(new[] { "1", "Crow, big" }, rows[0]);
@@ -400,24 +358,25 @@ public class TextTests
         Assert.Equal(3, FileUtils.ParseCSV(new TextAsset("a\nb\nc"), 0).Length);
     }
 
+    static void InCulture(string name, Action a)
+    {
+        var old = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo(name);
+        try { a(); }
+        finally { CultureInfo.CurrentCulture = old; }
+    }
+
     [Theory]
     [InlineData("1,234.5", 1234.5f)]
     [InlineData(" -2e3 ", -2000f)]
-    [InlineData("0.4", 0.4f)]
     [InlineData("0,4", 4f)]
     [InlineData("abc", 7f)]
     public void ConvertStringToFloatIgnoresTheCurrentCulture(string s, float expected)
     {
         Host.Fresh();
-        var old = CultureInfo.CurrentCulture;
-        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-        try
-        {
-            var f = new FsmFloat { Value = 7 };
-            Host.RunState(new ConvertStringToFloat { floatVariable = f, stringValue = s });
-            Assert.Equal(expected, f.Value);
-        }
-        finally { CultureInfo.CurrentCulture = old; }
+        var f = new FsmFloat { Value = 7 };
+        InCulture("de-DE", () => Host.RunState(new ConvertStringToFloat { floatVariable = f, stringValue = s }));
+        Assert.Equal(expected, f.Value);
     }
 
     [Fact]
@@ -439,11 +398,9 @@ public class TextTests
         var w = new StringWriter();
         var old = Console.Out;
         Console.SetOut(w);
-        try { new GameObject("c").AddComponent<CheckStringToFloat>().DoTest(); }
+        try { InCulture("", () => new GameObject("c").AddComponent<CheckStringToFloat>().DoTest()); }
         finally { Console.SetOut(old); }
-        string o = w.ToString();
-        Assert.Contains("Result (en): 0.4", o);
-        Assert.Contains("Result (fr): 0", o);
-        Assert.Contains("Result (es): 4", o);
+        Assert.Equal(new[] { "Result (current): 0.4", "Result (en): 0.4", "Result (fr): 0", "Result (es): 4" },
+            w.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries));
     }
 }

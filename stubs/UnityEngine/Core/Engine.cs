@@ -50,6 +50,8 @@ namespace UnityEngine
             pendingDestroy.Clear();
             coroutines.Clear();
             nextFrame.Clear();
+            // Registered assets go too, so a prefab that game code cached in a static reads as null.
+            foreach (var a in Resources.assets.Values) DestroyNow(a);
             Resources.assets.Clear();
             AssetBundle.files.Clear();
             SceneManagement.SceneManager.Clear();

@@ -66,6 +66,8 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(type, true);
             c._gameObject = this;
             components.Add(c);
+            // As the editor does on adding: Reset() now, OnValidate just before Awake (Engine.Wake), so
+            // fields the editor fills (target, resetPoints, rigidbodies) are filled before Awake reads them.
             Engine.Send(c, "Reset");
             if (activeInHierarchy) Engine.Wake(c);
             return c;

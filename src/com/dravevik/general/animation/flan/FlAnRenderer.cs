@@ -150,7 +150,7 @@ namespace com.dravevik.general.animation.flan
         }
       }
 
-      // Keeps retrying until the clip is cached, which is when CreateMesh assigns a controller.
+      // Keeps retrying until the clip and sprites are cached, which is when CreateMesh assigns a controller.
       if (controller == null)
         CreateMesh();
       else
@@ -174,7 +174,8 @@ namespace com.dravevik.general.animation.flan
         loadTest = false;
       }
       
-      if (null == _flAnClip)
+      // The cache holds the clip a frame before its sprites, so both are waited for.
+      if (null == _flAnClip || null == FlAnCache.GetCachedFlAnSprites(flAnLocation))
         return;
 
       // store rotation and reset to identity while we're rendering
