@@ -195,6 +195,7 @@ public class SaveTests
     [Theory]
     [InlineData(5, 7, 7, "S2")]
     [InlineData(7, 5, 7, "S1")]
+    [InlineData(7, 7, 5, "S1")]
     [InlineData(0, 0, 4, "S3")]
     [InlineData(0, 6, 6, "S2")]
     public void LoadLatestSlotPicksNewestAndLowerSlotOnTie(long t1, long t2, long t3, string scene)
