@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Code.com.dravevik.general.apis;
+using com.dravevik.general.animation.flan;
 using com.dravevik.general.localisation;
 using com.dravevik.playmaker;
 using HutongGames.PlayMaker;
@@ -60,7 +61,44 @@ menu.SetActive(false);
 menu.SetActive(true);
 Console.WriteLine("Language " + LocalizationManager.CurrentLanguage + ", menu text: " + label.text);
 
+// Animation: a clip read from its binary bytes, cached with its sprites, played by a FlAnRenderer.
+var clip = ScriptableObject.CreateInstance<FlAnClipAsset>();
+clip.flAnClip = FlAnFormat.FlAnClipFromTextAsset(new TextAsset(ClipBytes()));
+Resources.Register("Anim/Clip", clip);
+var sprites = new GameObject("Sprites");
+sprites.AddComponent<ObjectCache>().objects = new UnityEngine.Object[] { Sprite.Create(new Texture2D(32, 32), new Rect(0, 0, 32, 32), new Vector2(0.5f, 0.5f)) };
+Resources.Register("Anim/Sprites", sprites);
+var animated = new GameObject("Animated");
+animated.SetActive(false);
+var flan = animated.AddComponent<FlAnRenderer>();
+flan.flAnLocation = "Anim/";
+flan.loadTest = true;
+animated.SetActive(true);
+for (int i = 0; i < 8; i++)
+{
+    Engine.Frame(0.05f);
+    if (flan.controller != null)
+        Console.WriteLine("FlAn frame " + flan.controller.GetCurrentFrame(FlAnController.ROOT_ID) + ", first vertex " + animated.GetComponent<MeshFilter>().mesh.vertices[0]);
+}
+
 Console.WriteLine("Example finished after " + Time.frameCount + " frames.");
+
+// A clip in the binary layout FlAnFormat reads: a root and an image path, one timeline of three frames whose one
+// image moves 10 pixels right each frame.
+static byte[] ClipBytes()
+{
+    var stream = new MemoryStream();
+    var w = new BinaryWriter(stream);
+    void Matrix(float tx) { foreach (var f in new[] { 1f, 0, 0, 1, tx, 0 }) w.Write(f); }
+    void Layer(int library, byte type, int path, float tx) { w.Write(library); w.Write(type); w.Write(path); w.Write((byte)1); Matrix(tx); w.Write(0f); w.Write(0f); w.Write(1f); }
+    w.Write(2); w.Write(0); Matrix(0);
+    w.Write(2); w.Write("root"); w.Write("image");
+    Layer(0, 1, 0, 0);
+    w.Write(1);
+    w.Write(1); w.Write(0); w.Write(3);
+    for (int f = 0; f < 3; f++) { w.Write(1); Layer(0, 0, 1, 10 * f); }
+    return stream.ToArray();
+}
 
 // The host's own action for the example FSM: sets a global, as a game's FSM would.
 class SetGlobalFloat : FsmStateAction
