@@ -295,7 +295,7 @@ public class PlatformTests
                 b.gameTypeFilters = game < 0 ? new() : new() { F<GameFilterSetup>(game, ex) };
                 b.hardwareTypeFilters = hw < 0 ? new() : new() { F<HardwareFilterSetup>(hw, ex) };
                 b.platformTypeFilters = platform < 0 ? new() : new() { F<PlatformFilterSetup>(platform, ex) };
-                b.storeTypeFilters = store < 0 ? new() : new() { F<PlatformFilterSetup>(store, ex) };
+                b.storeTypeFilters = store < 0 ? new() : new() { F<StoreFilterSetup>(store, ex) };
             });
             var go = bf.gameObject;
             Engine.Frame();

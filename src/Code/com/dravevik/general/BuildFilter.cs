@@ -13,7 +13,7 @@ namespace Code.com.dravevik.general
 		public List<GameFilterSetup> gameTypeFilters;
 		public List<HardwareFilterSetup> hardwareTypeFilters;
 		public List<PlatformFilterSetup> platformTypeFilters;
-		public List<PlatformFilterSetup> storeTypeFilters;
+		public List<StoreFilterSetup> storeTypeFilters;
 		public bool destroyInPlayMode = true;
 		
 		public void Awake() {
