@@ -87,7 +87,6 @@ namespace HutongGames.PlayMaker
 
         public string Name { get; set; } = "FSM";
         public FsmVariables Variables { get; set; } = new FsmVariables();
-        public FsmState[] States => states.ToArray();
         public string StartState { get; set; }
         [field: NonSerialized] public FsmState ActiveState { get; private set; }
         public string ActiveStateName => ActiveState?.Name;
@@ -97,7 +96,6 @@ namespace HutongGames.PlayMaker
         public bool RestartOnEnable { get; set; } = true;
         public MonoBehaviour Owner { get; set; }
         public GameObject GameObject => Owner == null ? null : Owner.gameObject;
-        public PlayMakerFSM FsmComponent => Owner as PlayMakerFSM;
 
         public FsmState AddState(string name, params FsmStateAction[] actions)
         {

@@ -98,7 +98,6 @@ namespace HutongGames.PlayMaker
         public FsmColor() { }
         public FsmColor(string name) : base(name) { }
         public override VariableType VariableType => VariableType.Color;
-        public static implicit operator FsmColor(Color v) => new FsmColor { Value = v };
     }
 
     [Serializable]
@@ -107,7 +106,6 @@ namespace HutongGames.PlayMaker
         public FsmVector2() { }
         public FsmVector2(string name) : base(name) { }
         public override VariableType VariableType => VariableType.Vector2;
-        public static implicit operator FsmVector2(Vector2 v) => new FsmVector2 { Value = v };
     }
 
     [Serializable]
@@ -124,18 +122,14 @@ namespace HutongGames.PlayMaker
     public class FsmRect : NamedVariable<Rect>
     {
         public FsmRect() { }
-        public FsmRect(string name) : base(name) { }
         public override VariableType VariableType => VariableType.Rect;
-        public static implicit operator FsmRect(Rect v) => new FsmRect { Value = v };
     }
 
     [Serializable]
     public class FsmQuaternion : NamedVariable<Quaternion>
     {
         public FsmQuaternion() { value = Quaternion.identity; }
-        public FsmQuaternion(string name) : base(name) { value = Quaternion.identity; }
         public override VariableType VariableType => VariableType.Quaternion;
-        public static implicit operator FsmQuaternion(Quaternion v) => new FsmQuaternion { Value = v };
     }
 
     [Serializable]
@@ -144,25 +138,20 @@ namespace HutongGames.PlayMaker
         public FsmObject() { }
         public FsmObject(string name) : base(name) { }
         public override VariableType VariableType => VariableType.Object;
-        public static implicit operator FsmObject(Object v) => new FsmObject { Value = v };
     }
 
     [Serializable]
     public class FsmMaterial : NamedVariable<Material>
     {
         public FsmMaterial() { }
-        public FsmMaterial(string name) : base(name) { }
         public override VariableType VariableType => VariableType.Material;
-        public static implicit operator FsmMaterial(Material v) => new FsmMaterial { Value = v };
     }
 
     [Serializable]
     public class FsmTexture : NamedVariable<Texture>
     {
         public FsmTexture() { }
-        public FsmTexture(string name) : base(name) { }
         public override VariableType VariableType => VariableType.Texture;
-        public static implicit operator FsmTexture(Texture v) => new FsmTexture { Value = v };
     }
 
     // The enum type is kept by name and the value as an int, so a save needs no System.Type.
@@ -173,7 +162,6 @@ namespace HutongGames.PlayMaker
         private int intValue;
 
         public FsmEnum() { }
-        public FsmEnum(string name) : base(name) { }
         public override VariableType VariableType => VariableType.Enum;
 
         public Type EnumType
@@ -211,7 +199,6 @@ namespace HutongGames.PlayMaker
         public int Length => values.Length;
         public object Get(int index) => values[index];
         public void Set(int index, object value) => values[index] = value;
-        public void Resize(int newLength) => Array.Resize(ref values, newLength);
         public void SaveChanges() { }
 
         public bool[] boolValues => Array.ConvertAll(values, v => v is bool b && b);
@@ -290,9 +277,6 @@ namespace HutongGames.PlayMaker
 
         public int Count => GetAllNamedVariables().Length;
 
-        public NamedVariable GetVariable(string name) =>
-            Array.Find(GetAllNamedVariables(), v => v.Name == name);
-
         private static T Find<T>(T[] set, string name) where T : NamedVariable =>
             Array.Find(set, v => v != null && v.Name == name);
 
@@ -303,31 +287,12 @@ namespace HutongGames.PlayMaker
         public FsmVector2 FindFsmVector2(string name) => Find(vector2Variables, name);
         public FsmVector3 FindFsmVector3(string name) => Find(vector3Variables, name);
         public FsmColor FindFsmColor(string name) => Find(colorVariables, name);
-        public FsmRect FindFsmRect(string name) => Find(rectVariables, name);
-        public FsmQuaternion FindFsmQuaternion(string name) => Find(quaternionVariables, name);
         public FsmGameObject FindFsmGameObject(string name) => Find(gameObjectVariables, name);
         public FsmObject FindFsmObject(string name) => Find(objectVariables, name);
-        public FsmMaterial FindFsmMaterial(string name) => Find(materialVariables, name);
-        public FsmTexture FindFsmTexture(string name) => Find(textureVariables, name);
         public FsmArray FindFsmArray(string name) => Find(arrayVariables, name);
-        public FsmEnum FindFsmEnum(string name) => Find(enumVariables, name);
 
         // Get* never return null: a missing name gives a detached variable with that name.
-        public FsmFloat GetFsmFloat(string name) => FindFsmFloat(name) ?? new FsmFloat(name);
         public FsmInt GetFsmInt(string name) => FindFsmInt(name) ?? new FsmInt(name);
-        public FsmBool GetFsmBool(string name) => FindFsmBool(name) ?? new FsmBool(name);
-        public FsmString GetFsmString(string name) => FindFsmString(name) ?? new FsmString(name);
-        public FsmVector2 GetFsmVector2(string name) => FindFsmVector2(name) ?? new FsmVector2(name);
-        public FsmVector3 GetFsmVector3(string name) => FindFsmVector3(name) ?? new FsmVector3(name);
-        public FsmColor GetFsmColor(string name) => FindFsmColor(name) ?? new FsmColor(name);
-        public FsmRect GetFsmRect(string name) => FindFsmRect(name) ?? new FsmRect(name);
-        public FsmQuaternion GetFsmQuaternion(string name) => FindFsmQuaternion(name) ?? new FsmQuaternion(name);
-        public FsmGameObject GetFsmGameObject(string name) => FindFsmGameObject(name) ?? new FsmGameObject(name);
-        public FsmObject GetFsmObject(string name) => FindFsmObject(name) ?? new FsmObject(name);
-        public FsmMaterial GetFsmMaterial(string name) => FindFsmMaterial(name) ?? new FsmMaterial(name);
-        public FsmTexture GetFsmTexture(string name) => FindFsmTexture(name) ?? new FsmTexture(name);
-        public FsmArray GetFsmArray(string name) => FindFsmArray(name) ?? new FsmArray(name);
-        public FsmEnum GetFsmEnum(string name) => FindFsmEnum(name) ?? new FsmEnum(name);
 
         internal void Clear()
         {

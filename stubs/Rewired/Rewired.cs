@@ -100,7 +100,6 @@ namespace Rewired
         public class RuleSet
         {
             public bool enabled;
-            public string tag;
             public int id;
         }
     }

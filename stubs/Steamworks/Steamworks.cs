@@ -35,14 +35,6 @@ namespace Steamworks
     public static class SteamUserStats
     {
         internal static readonly Dictionary<string, bool> store = new Dictionary<string, bool>();
-
-        // Achievements this client has set or cleared.
-        public static IEnumerable<Data.Achievement> Achievements
-        {
-            get { foreach (var id in new List<string>(store.Keys)) yield return new Data.Achievement(id); }
-        }
-
-        public static bool StoreStats() => SteamClient.IsValid;
     }
 
     public enum OverlayToStoreFlag { None = 0, AddToCart = 1, AddToCartAndShow = 2 }
@@ -58,11 +50,6 @@ namespace Steamworks
         {
             Console.WriteLine("Steam overlay: store page of app " + id +
                 (overlayToStoreFlag == OverlayToStoreFlag.None ? "" : " (" + overlayToStoreFlag + ")"));
-        }
-
-        public static void OpenWebOverlay(string url, bool modal = false)
-        {
-            Console.WriteLine("Steam overlay: web page " + url);
         }
     }
 
@@ -113,8 +100,6 @@ namespace Steamworks.Data
         readonly string id;
 
         public Achievement(string name) { id = name; }
-
-        public string Identifier => id;
 
         public bool State => SteamClient.IsValid && SteamUserStats.store.TryGetValue(id, out var s) && s;
 

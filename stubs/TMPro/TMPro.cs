@@ -75,16 +75,11 @@ namespace TMPro
         public override Color color { get => base.color; set { if (base.color != value) { base.color = value; m_changed = true; } } }
         public float alpha { get => color.a; set { var c = color; c.a = value; color = c; } }
 
-        public bool havePropertiesChanged { get => m_changed; set => m_changed = value; }
-
         // Rebuilt when the text or a property changed since the last build (or when copied from another text).
         public TMP_TextInfo textInfo
         {
             get { if (m_changed || m_textInfo == null || m_textInfo.textComponent != this) ForceMeshUpdate(); return m_textInfo; }
         }
-
-        public Vector3[] shownVertices { get { _ = textInfo; return m_shownVertices; } }
-        public Color32[] shownColors32 { get { _ = textInfo; return m_shownColors; } }
 
         public string GetParsedText()
         {

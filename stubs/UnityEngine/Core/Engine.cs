@@ -297,7 +297,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; private set; }
-        public float progress => isDone ? 1f : 0f;
         internal void Done() => isDone = true;
     }
 }

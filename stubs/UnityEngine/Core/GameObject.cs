@@ -15,7 +15,6 @@ namespace UnityEngine
         internal int sceneHandle;
         Transform _transform;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false, false) { }
         public GameObject(string name, params Type[] components) : this(name, false, false)
         {
@@ -76,7 +75,6 @@ namespace UnityEngine
         public T GetComponent<T>() { foreach (var c in components) if (c is T t) return t; return default; }
         public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var list = new List<T>();
@@ -88,11 +86,6 @@ namespace UnityEngine
             if (!inactive && !g.activeInHierarchy) return;
             list.AddRange(g.components.OfType<T>());
             foreach (var ch in g._transform.children) Collect(ch.gameObject, inactive, list);
-        }
-        public T GetComponentInParent<T>()
-        {
-            for (var t = _transform; t != null; t = t._parent) { var c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
-            return default;
         }
     }
 
@@ -106,11 +99,8 @@ namespace UnityEngine
         public override string name { get => _gameObject.name; set => _gameObject.name = value; }
 
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => _gameObject.GetComponent(type);
         public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>();
     }
 
     public class Behaviour : Component
@@ -128,7 +118,6 @@ namespace UnityEngine
                 if (value) Engine.Wake(this); else Engine.Disable(this);
             }
         }
-        public bool isActiveAndEnabled => on;
     }
 
     public class MonoBehaviour : Behaviour
@@ -144,8 +133,5 @@ namespace UnityEngine
             }
             return Engine.StartCoroutine(this, routine);
         }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopCoroutine(IEnumerator routine) { foreach (var c in Engine.coroutines) if (c.owner == this && c.routine == routine) c.done = true; }
-        public void StopAllCoroutines() => Engine.StopAll(this);
     }
 }

@@ -23,7 +23,6 @@ namespace UnityEngine
         internal bool destroyed;
 
         public virtual string name { get => _name; set => _name = value; }
-        public int GetInstanceID() => id;
         public HideFlags hideFlags { get; set; }
 
         // An object never constructed (as a save file's surrogate leaves it) has no id: it is null.
@@ -56,7 +55,6 @@ namespace UnityEngine
             go.sceneHandle = SceneManagement.SceneManager.DontDestroy;
         }
 
-        public static T Instantiate<T>(T original) where T : Object => Cloner.Clone(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Cloner.Clone(original, parent);
 
         public static T[] FindObjectsByType<T>(FindObjectsInactive findObjectsInactive, FindObjectsSortMode sortMode) where T : Object
@@ -88,7 +86,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         readonly byte[] _bytes;
-        public TextAsset() : this("") { }
         public TextAsset(string text) { _bytes = Encoding.UTF8.GetBytes(text ?? ""); }
         public TextAsset(byte[] bytes) { _bytes = bytes ?? new byte[0]; }
         public byte[] bytes => _bytes;

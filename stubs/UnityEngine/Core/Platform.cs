@@ -15,8 +15,6 @@ namespace UnityEngine
     {
         public static int targetFrameRate { get; set; } = -1;
         public static RuntimePlatform platform => RuntimePlatform.WindowsPlayer;
-        public static bool isEditor => false;
-        public static bool isPlaying => true;
         // The player's data folder is "Data" under the working folder.
         public static string streamingAssetsPath => Path.Combine(Environment.CurrentDirectory, "Data", "StreamingAssets");
         public static void OpenURL(string url) => Console.WriteLine("OpenURL: " + url);
@@ -87,7 +85,6 @@ namespace UnityEngine
         // Host call: the key is down during the next frame.
         public static void Press(KeyCode key) => pressed.Add(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-        public static bool GetKey(KeyCode key) => down.Contains(key);
 
         internal static void BeginFrame() { down.UnionWith(pressed); pressed.Clear(); }
         internal static void EndFrame() => down.Clear();
@@ -117,7 +114,6 @@ namespace UnityEngine
         public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
         public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Console.WriteLine("Error: " + message);
-        public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception exception) => Console.WriteLine("Exception: " + exception);
         // Lines show only in the editor's scene view, so a player draws nothing.
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
@@ -128,7 +124,6 @@ namespace UnityEngine
         int mask;
         static readonly string[] builtIn = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
 
-        public int value { get => mask; set => mask = value; }
         public static implicit operator int(LayerMask m) => m.mask;
         public static implicit operator LayerMask(int v) => new LayerMask { mask = v };
         public static string LayerToName(int layer) => layer >= 0 && layer < builtIn.Length ? builtIn[layer] : "";

@@ -57,7 +57,6 @@ namespace UnityEngine
 
         public int pathCount => paths.Count;
         public Vector2[] points => paths.Count > 0 ? (Vector2[])paths[0].Clone() : new Vector2[0];
-        public Vector2[] GetPath(int index) => (Vector2[])paths[index].Clone();
 
         // On being added it takes its shape from the SpriteRenderer's sprite: here one path around
         // the box of the sprite's pixels with alpha > 0, in units about the pivot (none if no sprite

@@ -13,7 +13,6 @@ namespace UnityEngine
 
         // Arrays are copied in and out, as the engine does.
         public Vector3[] vertices { get => (Vector3[])_vertices.Clone(); set => _vertices = (Vector3[])value.Clone(); }
-        public Vector3[] normals => (Vector3[])_normals.Clone();
         public Vector2[] uv { get => (Vector2[])_uv.Clone(); set => _uv = (Vector2[])value.Clone(); }
         public Color[] colors { get => (Color[])_colors.Clone(); set => _colors = (Color[])value.Clone(); }
         // Assigning triangles recalculates the bounds.
@@ -121,8 +120,6 @@ namespace UnityEngine
     {
         Sprite _sprite;
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
         public Vector2 size { get; set; }
         // Assigning a sprite sets size to the sprite's size in units.
         public Sprite sprite
@@ -162,13 +159,8 @@ namespace UnityEngine
             foreach (var kv in source.props) props[kv.Key] = kv.Value;
         }
 
-        public bool HasProperty(string name) => props.ContainsKey(name);
-        public void SetFloat(string name, float value) => props[name] = value;
-        public float GetFloat(string name) => props.TryGetValue(name, out var v) && v is float f ? f : 0f;
         public void SetColor(string name, Color value) => props[name] = value;
         public Color GetColor(string name) => props.TryGetValue(name, out var v) && v is Color c ? c : Color.clear;
-        public void SetVector(string name, Vector4 value) => props[name] = value;
-        public Vector4 GetVector(string name) => props.TryGetValue(name, out var v) && v is Vector4 c ? c : Vector4.zero;
         public void SetTexture(string name, Texture value) => props[name] = value;
         public Texture GetTexture(string name) => props.TryGetValue(name, out var v) ? v as Texture : null;
     }
@@ -176,17 +168,9 @@ namespace UnityEngine
     public sealed class MaterialPropertyBlock
     {
         readonly Dictionary<string, object> props = new Dictionary<string, object>();
-        public bool isEmpty => props.Count == 0;
-        public void Clear() => props.Clear();
         internal void CopyFrom(MaterialPropertyBlock o) { props.Clear(); foreach (var kv in o.props) props[kv.Key] = kv.Value; }
-        public void SetFloat(string name, float value) => props[name] = value;
-        public float GetFloat(string name) => props.TryGetValue(name, out var v) && v is float f ? f : 0f;
         public void SetColor(string name, Color value) => props[name] = value;
         public Color GetColor(string name) => props.TryGetValue(name, out var v) && v is Color c ? c : Color.clear;
-        public void SetVector(string name, Vector4 value) => props[name] = value;
-        public Vector4 GetVector(string name) => props.TryGetValue(name, out var v) && v is Vector4 c ? c : Vector4.zero;
-        public void SetTexture(string name, Texture value) => props[name] = value;
-        public Texture GetTexture(string name) => props.TryGetValue(name, out var v) ? v as Texture : null;
     }
 
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
