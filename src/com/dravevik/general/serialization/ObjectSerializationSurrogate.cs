@@ -8,7 +8,7 @@ namespace com.dravevik.general.serialization
 	/// gives back null. The formatter then keeps an empty instance the engine never created,
 	/// which reads as a missing (null) object.
 	/// </summary>
-	sealed class ObjectSerializationSurrogate : ISerializationSurrogate
+	class ObjectSerializationSurrogate : ISerializationSurrogate
 	{
 		// Method called to serialize an Object
 		public void GetObjectData(System.Object obj, SerializationInfo info, StreamingContext context)
