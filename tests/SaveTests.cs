@@ -222,6 +222,34 @@ public class SaveTests
         Assert.Equal("LOUNGE", Display(CrowCountrySaveSlotID.SLOT_1).saveLocation.text);
     }
 
+    [Serializable]
+    class NotASave
+    {
+        public static bool built;
+        [System.Runtime.Serialization.OnDeserializing] void Built(System.Runtime.Serialization.StreamingContext c) => built = true;
+    }
+
+    static byte[] Bytes(object o)
+    {
+        using var ms = new MemoryStream();
+        new BinaryFormatter().Serialize(ms, o);
+        return ms.ToArray();
+    }
+
+    [Fact]
+    public void LoadGameBuildsNoTypeThatASaveDoesNotHold()
+    {
+        Fresh();
+        NotASave.built = false;
+        Directory.CreateDirectory("Saves");
+        File.WriteAllBytes("Saves/save1.sav", Bytes(new NotASave()));
+        Assert.Equal("none", Load(1));
+        Assert.False(NotASave.built);
+        File.WriteAllBytes("Saves/save1.sav", Bytes(new CrowCountrySaveSlot { globalVarsBytes = Bytes(new NotASave()) }));
+        Assert.Equal("none", Load(1));
+        Assert.False(NotASave.built);
+    }
+
     [Fact]
     public void DeleteSaveRemovesFileAndFailsWhereThereIsNone()
     {

@@ -110,6 +110,27 @@ namespace com.dravevik.playmaker
             return _surrogateSelector;
         }
 
+        // A save file is read back only as the types that a save writes, so a file changed on disk can't make the formatter build any other type.
+        private class SaveTypeBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                Type element = type;
+                while (element != null && element.IsArray)
+                {
+                    element = element.GetElementType();
+                }
+                if (element == null || !(element.IsPrimitive || element.IsEnum || element == typeof(string) || element == typeof(CrowCountrySaveSlot) || element == typeof(FsmVariables)
+                    || typeof(NamedVariable).IsAssignableFrom(element) || element == typeof(Rect) || element == typeof(Quaternion)
+                    || GetSurrogateSelector().GetSurrogate(element, new StreamingContext(StreamingContextStates.All), out _) != null))
+                {
+                    throw new SerializationException("A save holds no " + typeName);
+                }
+                return type;
+            }
+        }
+
         //Adapted from PlaymakerGlobals
         // Having troubles with variables in a matrix not being re-set, so now setting them all manually. 
         public static void ApplyVarsCarefully(FsmVariables source, PMGlobalVarFilter filter = null)
@@ -225,6 +246,7 @@ namespace com.dravevik.playmaker
                 memStream.Seek(0, SeekOrigin.Begin);
                 var bf = new BinaryFormatter();
                 bf.SurrogateSelector = GetSurrogateSelector();
+                bf.Binder = new SaveTypeBinder();
                 FsmVariables slot = (FsmVariables)bf.Deserialize(memStream);
 
                 if (doSet)
@@ -252,6 +274,7 @@ namespace com.dravevik.playmaker
                 memStream.Write(bytes, 0, bytes.Length);
                 memStream.Seek(0, SeekOrigin.Begin);
                 var bf = new BinaryFormatter();
+                bf.Binder = new SaveTypeBinder();
                 CrowCountrySaveSlot slot = (CrowCountrySaveSlot)bf.Deserialize(memStream);
                 if (string.IsNullOrEmpty(slot.lastSavePointName))
                 {
@@ -275,7 +298,7 @@ namespace com.dravevik.playmaker
             bool result = false;
             try
             {
-                FileStream fs = System.IO.File.Open(filePath, FileMode.Create);
+                using FileStream fs = System.IO.File.Open(filePath, FileMode.Create);
                 fs.Write(bytes, 0, bytes.Length);
                 fs.Close();
                 result = true;
@@ -301,7 +324,7 @@ namespace com.dravevik.playmaker
             {
                 if (File.Exists(filePath))
                 {
-                    FileStream fs = System.IO.File.Open(filePath, FileMode.Open);
+                    using FileStream fs = System.IO.File.Open(filePath, FileMode.Open);
                     bytes = new byte[fs.Length];
                     fs.Read(bytes, 0, (int)fs.Length);
                     fs.Close();
