@@ -125,7 +125,7 @@ public class LoadingTests
     }
 
     [Fact]
-    public void MissingResourceOrAssetResolvesWithNullButMissingBundleOrSceneNeverSettles()
+    public void MissingResourceOrAssetResolvesWithNullButMissingBundleOrSceneRejects()
     {
         Host.Fresh();
         Bundle("props", Asset("Chair"));
@@ -135,8 +135,23 @@ public class LoadingTests
         Assert.Null(Load(LoadingManager.LoadAssets(new[] { "Table" }, bundle)).assets[0].asset);
         Assert.Equal("Chair", Load(LoadingManager.LoadAssets(new[] { "Art/Chair.png" }, bundle)).assets[0].asset.name);
 
-        Assert.False(Step(LoadingManager.LoadBundles(new[] { "absent" }), out _, 20));
-        Assert.False(Step(LoadingManager.LoadScenes(new[] { "Nowhere" }), out _, 20));
+        Exception bundleError = null, sceneError = null;
+        LoadingManager.LoadBundles(new[] { "absent" }).Catch(e => bundleError = e);
+        LoadingManager.LoadAll(new[] { "props" }, new[] { "Nowhere" }).Catch(e => sceneError = e);
+        for (int i = 0; i < 20; i++) Engine.Frame();
+        Assert.NotNull(bundleError);
+        Assert.NotNull(sceneError);
+    }
+
+    [Fact]
+    public void BundlesLoadFromTheFolderOfThePlatformThatRuns()
+    {
+        Host.Fresh();
+        Application.platform = RuntimePlatform.Switch;
+        string path = Application.streamingAssetsPath + "/AssetBundles/Switch/cartridge";
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        File.WriteAllBytes(path, new byte[0]);
+        Assert.True(Load(LoadingManager.LoadBundles(new[] { "cartridge" })).bundles[0].bundle != null);
     }
 
     [Fact]
@@ -201,6 +216,16 @@ public class LoadingTests
         q.Resolve();
         Assert.Same(ex, seen);
         Assert.False(ran);
+    }
+
+    [Fact]
+    public void ThenIfRunsTheChainOnlyWhenTheCheckHolds()
+    {
+        string got = "none";
+        Promise<int>.Resolved(3).ThenIf(true, v => Promise<string>.Resolved("ran " + v)).Done(s => got = s);
+        Assert.Equal("ran 3", got);
+        Promise<int>.Resolved(3).ThenIf(false, v => Promise<string>.Resolved("ran " + v)).Done(s => got = s);
+        Assert.Null(got);
     }
 
     [Fact]

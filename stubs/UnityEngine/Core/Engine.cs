@@ -59,6 +59,7 @@ namespace UnityEngine
             Input.Clear();
             Screen.Reset();
             Application.targetFrameRate = -1;
+            Application.platform = RuntimePlatform.WindowsPlayer;
             Cursor.visible = true;
         }
 

@@ -8,13 +8,14 @@ namespace UnityEngine
     public enum RuntimePlatform
     {
         OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
-        LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17, PS4 = 25, XboxOne = 27, Switch = 32, PS5 = 44
+        LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17, PS4 = 25, XboxOne = 27, tvOS = 31, Switch = 32, PS5 = 44
     }
 
     public static class Application
     {
         public static int targetFrameRate { get; set; } = -1;
-        public static RuntimePlatform platform => RuntimePlatform.WindowsPlayer;
+        // The host may say which platform the player runs on.
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
         // The player's data folder is "Data" under the working folder.
         public static string streamingAssetsPath => Path.Combine(Environment.CurrentDirectory, "Data", "StreamingAssets");
         public static void OpenURL(string url) => Console.WriteLine("OpenURL: " + url);

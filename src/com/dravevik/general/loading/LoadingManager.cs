@@ -67,10 +67,29 @@ namespace com.dravevik.general.loading
         }
 
         /// <summary>
-        /// Always answers with the Windows bundle folder, whatever platform is running.
+        /// Answers with the bundle folder of the platform that is running; a platform with no
+        /// folder of its own uses the Windows one.
         /// </summary>
         public static string GetCurrentAssetBundlePath()
         {
+            switch (Application.platform)
+            {
+                case RuntimePlatform.IPhonePlayer:
+                    return GetAssetBundlePathFromTarget(AssetBundleTarget.IOS);
+                case RuntimePlatform.Android:
+                    return GetAssetBundlePathFromTarget(AssetBundleTarget.ANDROID);
+                case RuntimePlatform.OSXEditor:
+                case RuntimePlatform.OSXPlayer:
+                    return GetAssetBundlePathFromTarget(AssetBundleTarget.OSX);
+                case RuntimePlatform.tvOS:
+                    return GetAssetBundlePathFromTarget(AssetBundleTarget.TVOS);
+                case RuntimePlatform.Switch:
+                    return GetAssetBundlePathFromTarget(AssetBundleTarget.SWITCH);
+                case RuntimePlatform.PS4:
+                    return GetAssetBundlePathFromTarget(AssetBundleTarget.PS4);
+                case RuntimePlatform.XboxOne:
+                    return GetAssetBundlePathFromTarget(AssetBundleTarget.XBO);
+            }
             return GetAssetBundlePathFromTarget(AssetBundleTarget.WIN);
         }
 

@@ -20,7 +20,17 @@ namespace com.dravevik.general.loading
         {
             StaticCoroutinableObject.StartACoroutine(LoadSceneCoroutine(
                 path,
-                delegate(Scene o) { promise.Resolve(new LoadedScene() {scene = o, path = path}); }));
+                delegate(Scene o)
+                {
+                    if (o.IsValid())
+                    {
+                        promise.Resolve(new LoadedScene() {scene = o, path = path});
+                    }
+                    else
+                    {
+                        promise.Reject(new Exception("Failed to load scene " + path));
+                    }
+                }));
         }
 
         protected override void ActuallyUnloadThing(LoadedScene thing)
@@ -41,13 +51,16 @@ namespace com.dravevik.general.loading
             yield return SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Additive);
             var s = SceneManager.GetSceneByName(sceneName);
             // Polls once per frame until the scene reports loaded before its root objects are
-            // touched.
-            while (!s.isLoaded)
+            // touched. A scene that failed to load is never valid and goes to onComplete as it is.
+            while (s.IsValid() && !s.isLoaded)
             {
                 yield return new WaitForEndOfFrame();
             }
             // Roots start inactive, so nothing in the scene runs until the caller shows it.
-            s.GetRootGameObjects().Each(o => { o.SetActive(false); });
+            if (s.IsValid())
+            {
+                s.GetRootGameObjects().Each(o => { o.SetActive(false); });
+            }
             onComplete(s);
         }
     }

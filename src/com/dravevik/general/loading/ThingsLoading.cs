@@ -160,7 +160,14 @@ namespace com.dravevik.general.loading
         {
             StaticCoroutinableObject.StartACoroutine(LoadBundleCoroutine(path, o =>
             {
-                promise.Resolve(new LoadedBundle { bundle = o, path = path });
+                if (o)
+                {
+                    promise.Resolve(new LoadedBundle { bundle = o, path = path });
+                }
+                else
+                {
+                    promise.Reject(new Exception("Failed to load asset bundle " + path));
+                }
             }));
         }
 
@@ -186,11 +193,11 @@ namespace com.dravevik.general.loading
 
             Debug.Log("Loaded AssetBundle " + path);
 
-            // On failure the promise is never resolved, so anything waiting on the load waits
-            // forever.
+            // On failure onComplete gets null, which rejects the promise.
             if (!request.assetBundle)
             {
                 Debug.Log("Failed to load asset bundle " + path);
+                onComplete.Invoke(null);
             }
             else
             {

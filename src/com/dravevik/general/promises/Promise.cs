@@ -257,7 +257,7 @@ namespace com.dravevik.general.promises {
 						resultPromise.Resolve(chainedValue);
 					});
 				}
-				catch (Exception caughtExceotion) {
+				catch (Exception caughtExceotion) when (resultPromise.CurState == PromiseState.PENDING) {
 					resultPromise.Reject(caughtExceotion);
 				}
 			});
@@ -283,9 +283,10 @@ namespace com.dravevik.general.promises {
 		public IPromise<TConvertedT> ThenIf<TConvertedT>(bool check, Func<TPromised, IPromise<TConvertedT>> chain) {
 			if (check)
 				return Then(chain);
-			// With check false, this same instance is returned cast to the new type. The cast
-			// gives null unless it also implements IPromise<TConvertedT>.
-			return this as IPromise<TConvertedT>;
+			// With check false the chain is skipped: this same instance is returned where it is
+			// also an IPromise<TConvertedT>, else a promise of the value where it is a
+			// TConvertedT, or of the type's default.
+			return this as IPromise<TConvertedT> ?? Transform(v => v is TConvertedT converted ? converted : default(TConvertedT));
 		}
 
 		/// <summary>
@@ -312,7 +313,7 @@ namespace com.dravevik.general.promises {
 					TConverted convertedResult = transform(v);
 					resultPromise.Resolve(convertedResult);
 				}
-				catch (Exception catchedEx) {
+				catch (Exception catchedEx) when (resultPromise.CurState == PromiseState.PENDING) {
 					resultPromise.Reject(catchedEx);
 				}
 			});

@@ -161,7 +161,7 @@ namespace com.dravevik.general.promises
                     nextPromise.Catch(resultPromise.Reject);
                     nextPromise.Done(resultPromise.Resolve);
                 }
-                catch (Exception ex)
+                catch (Exception ex) when (resultPromise.CurState == PromiseState.PENDING)
                 {
                     resultPromise.Reject(ex);
                 }
