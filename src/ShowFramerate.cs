@@ -67,7 +67,11 @@ public class ShowFramerate : MonoBehaviour
 	{
 		bool doShow = false;
 
+#if UNITY_EDITOR
+		if(showInPlay) doShow = true;
+#else
 		if(showInBuilds) doShow = true;
+#endif
 
 		if(doShow)
 		{

@@ -239,6 +239,13 @@ public class PlatformTests
         Assert.Equal(1280, Screen.width);
         Engine.Frame();
         Assert.Equal((1920, 1080, true), (Screen.width, Screen.height, Screen.fullScreen));
+
+        // the first pick aims at the monitor: its ratio, within it and under maxHeight
+        Fresh();
+        Screen.SetMonitor(Wide, R(2560, 1440));
+        Screen.SetResolution(1280, 720, FullScreenMode.Windowed);
+        new ResolutionManager { maxHeight = 1080 }.Init();
+        Assert.Equal((1920, 1080), (Screen.width, Screen.height));
     }
 
     [Fact]

@@ -195,11 +195,16 @@ public class SceneTests
         // 100x100 rect centred at (150,100): bottom-left (100,50); 1920x1080 to 416x234 is 13/60 on both axes
         var simple = PixelImage(Image.Type.Simple);
         var sliced = PixelImage(Image.Type.Sliced);
+        // plain-colour panels, no sprite: drawn as the full rect
+        Image plain = PixelImage(Image.Type.Simple), bare = PixelImage(Image.Type.Sliced);
+        plain.sprite = bare.sprite = null;
         Engine.Frame();
         // frac(100*13/60)=0.6667, frac(50*13/60)=0.8333, 100*13/60=21.667
         Uv1(simple, 2f / 3, 5f / 6, 65f / 3);
         // sliced: the 32 px sprite's size, 32*13/60
         Uv1(sliced, 2f / 3, 5f / 6, 6.9333f);
+        Uv1(plain, 2f / 3, 5f / 6, 65f / 3);
+        Uv1(bare, 2f / 3, 5f / 6, 65f / 3);
     }
 
     [Fact]

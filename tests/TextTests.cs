@@ -86,6 +86,7 @@ public class TextTests
         var tx = new GameObject("t").AddComponent<TextMeshPro>();
         tx.transform.SetParent(textGo.transform);
         tx.gameObject.SetActive(false);
+        tx.characterSpacing = 1;
         Add<SizeLocalise>(textGo, c => c.sizes = new[] {
             new LanguageTextSize { language = "English", size = 20 },
             new LanguageTextSize { language = "French", size = 12, useCharDist = true, charDist = 3, lineDist = 9 } });
@@ -105,7 +106,8 @@ public class TextTests
         LocalizationManager.CurrentLanguage = "Russian";
         Assert.Equal(s2, sr.size);
         LocalizationManager.CurrentLanguage = "Arabic";
-        Assert.Equal((v1, s1, s1, 20f), (pos.position, sr.size, box.sizeDelta, tx.fontSize));
+        // English sets no spacing, so the text's own comes back
+        Assert.Equal((v1, s1, s1, 20f, 1f), (pos.position, sr.size, box.sizeDelta, tx.fontSize, tx.characterSpacing));
     }
 
     [Fact]

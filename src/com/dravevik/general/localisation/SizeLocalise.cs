@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Linq;
 using System;
+using System.Collections.Generic;
 using TMPro;
 
 namespace com.dravevik.general.localisation
@@ -37,6 +38,10 @@ namespace com.dravevik.general.localisation
         public LanguageTextSize[] sizes;
 
         public float scaler = 1;
+
+        // Each text's own character and line spacing, read before an entry first changes it, so
+        // an entry with a flag off puts it back.
+        private Dictionary<TMP_Text, Vector2> _ownSpacing = new Dictionary<TMP_Text, Vector2>();
 
         /// <summary>
         /// Multiplies every stored size by scaler once, then resets it to 1 so the change isn't
@@ -76,7 +81,8 @@ namespace com.dravevik.general.localisation
         }
 
         /// <summary>
-        /// Applies the same values to every TMP_Text below this object, inactive ones included.
+        /// Applies the same values to every TMP_Text below this object, inactive ones included. A
+        /// spacing whose flag is off goes back to the text's own.
         /// </summary>
         protected void SetSize(LanguageTextSize size)
         {
@@ -87,13 +93,22 @@ namespace com.dravevik.general.localisation
                 for (int i = 0; i < guis.Length; i++)
                 {
                     guis[i].fontSize = size.size;
+                    _ownSpacing.TryAdd(guis[i], new Vector2(guis[i].characterSpacing, guis[i].lineSpacing));
                     if (size.useCharDist)
                     {
                         guis[i].characterSpacing = size.charDist;
                     }
+                    else
+                    {
+                        guis[i].characterSpacing = _ownSpacing[guis[i]].x;
+                    }
                     if (size.useLineDist)
                     {
                         guis[i].lineSpacing = size.lineDist;
+                    }
+                    else
+                    {
+                        guis[i].lineSpacing = _ownSpacing[guis[i]].y;
                     }
                 }
             }

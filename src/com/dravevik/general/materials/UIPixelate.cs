@@ -93,9 +93,9 @@ namespace com.dravevik.general.materials
             _screenToPixelatedWidth = screenPixelatedWidth / (float)_screenPixelWidth;
             _screenToPixelatedHeight = screenPixelatedHeight / (float)_screenPixelHeight;
 
-            // Computed once and cached, so swapping the sprite later keeps the old slice scale.
-            // With a 32 px wide sprite at 100 pixels per unit this gives 32.
-            if (_sliceScaleX == 0 || _sliceScaleY == 0)
+            // Computed once a sprite is set and cached, so swapping the sprite later keeps the old
+            // slice scale. With a 32 px wide sprite at 100 pixels per unit this gives 32.
+            if ((_sliceScaleX == 0 || _sliceScaleY == 0) && _image.sprite != null)
             {
                 _sliceScaleX = _image.sprite.rect.width * 100 / _image.sprite.pixelsPerUnit;
                 _sliceScaleY = _image.sprite.rect.height * 100 / _image.sprite.pixelsPerUnit;
@@ -110,8 +110,8 @@ namespace com.dravevik.general.materials
             float h = size.y * scale.y;
 
             // Sliced images stretch their border, so width is measured against the sprite's own
-            // size rather than the rect size.
-            if(_image.type == Image.Type.Sliced)
+            // size rather than the rect size. Without a sprite the image is a plain quad.
+            if(_image.type == Image.Type.Sliced && _image.sprite != null)
             {
                 w /= size.x / _sliceScaleX;
                 h /= size.y / _sliceScaleY;

@@ -234,6 +234,8 @@ namespace com.dravevik.general.resolution
             if (this._targetRes.w == 0 && this._targetRes.h == 0)
             {
                 strategy = this.firstResPick;
+                // Nothing picked yet: the monitor's size and ratio stand in for the target.
+                this._targetRes = new Resolution(this._monitorRes.w, this._monitorRes.h);
             }
 
             

@@ -31,10 +31,11 @@ namespace com.dravevik.general.text
 
         private void OnEnable()
         {
-            // Only time is reset; a wiper that has finished stays finished.
+            // Time and the wiper are reset, so a finished wipe plays again.
             if(resetOnEnable)
             {
                 time = 0;
+                Setup();
             }
         }
 
