@@ -20,28 +20,29 @@ public class FlAnTests
 
     // Paths root 0, body 1, inner 2, eye 3. Timeline 0 (root): 6 frames, labels start 1, hold 3, out 5; body and inner
     // play timeline 1, eye (sprite 0) shows on frames 1-4. Timeline 1: label hold 1; frame 1 sprite 1, frame 2 sprite 0.
-    static byte[] ClipBytes()
+    // eye 1 makes the eye play timeline 1; swap shows sprite 1 on odd frames.
+    static byte[] ClipBytes(int maxRef = 4, byte eye = 0, bool swap = false)
     {
         var s = new MemoryStream(); var w = new BinaryWriter(s);
-        w.Write(4); w.Write(1); M(w);
+        w.Write(maxRef); w.Write(1); M(w);
         w.Write(4); foreach (var p in new[] { "root", "body", "inner", "eye" }) w.Write(p);
         L(w, 0, 1, 0, true);
         w.Write(2);
         w.Write(3); w.Write(3); w.Write(1); w.Write("start"); w.Write(3); w.Write("hold"); w.Write(5); w.Write("out");
         w.Write(6);
-        for (int i = 1; i <= 6; i++) { w.Write(i < 5 ? 3 : 2); L(w, 1, 1, 1, true, 10); L(w, 1, 1, 2, true, 0, 100); if (i < 5) L(w, 0, 0, 3, true, 100, 50); }
+        for (int i = 1; i <= 6; i++) { w.Write(i < 5 ? 3 : 2); L(w, 1, 1, 1, true, 10); L(w, 1, 1, 2, true, 0, 100); if (i < 5) L(w, swap ? i % 2 : eye, eye, 3, true, 100, 50); }
         w.Write(1); w.Write(1); w.Write(1); w.Write("hold"); w.Write(2);
         w.Write(1); L(w, 1, 0, 0, false); w.Write(1); L(w, 0, 0, 0, false);
         return s.ToArray();
     }
 
-    static FlAnClip Clip() => FlAnFormat.FlAnClipFromTextAsset(new TextAsset(ClipBytes()));
+    static FlAnClip Clip(int maxRef = 4, byte eye = 0, bool swap = false) => FlAnFormat.FlAnClipFromTextAsset(new TextAsset(ClipBytes(maxRef, eye, swap)));
 
-    static string Register(string loc = null)
+    static string Register(string loc = null, int maxRef = 4, byte eye = 0, bool swap = false)
     {
         loc ??= "F" + ++n + "/";
         var a = ScriptableObject.CreateInstance<FlAnClipAsset>();
-        a.flAnClip = Clip();
+        a.flAnClip = Clip(maxRef, eye, swap);
         Resources.Register(loc + "Clip", a);
         var tex = new Texture2D(64, 32);
         var go = new GameObject("S");
@@ -146,6 +147,21 @@ public class FlAnTests
     }
 
     [Fact]
+    public void BoilSetBeforeTheClipLoadsBuildsTheMeshAndShiftsAtTheDefaultRate()
+    {
+        Host.Fresh();
+        var go = new GameObject("R"); go.SetActive(false);
+        var r = go.AddComponent<FlAnRenderer>(); r.flAnLocation = Register(); r.loadTest = true; r.BoilSize = 2;
+        go.SetActive(true);
+        for (int i = 0; i < 6; i++) Engine.Frame(.1f);
+        Assert.NotNull(r.controller);
+        r.controller.StopAll();
+        var b = V(r);
+        Step(2);
+        Assert.NotEqual(b, V(r));
+    }
+
+    [Fact]
     public void ControllerGotoVisibilityAndTintChangeTheMesh()
     {
         Host.Fresh();
@@ -226,6 +242,32 @@ public class FlAnTests
     }
 
     [Fact]
+    public void PathAtTheHighestReferenceableIdIsReachedAndPlaysAgainWhenItReturns()
+    {
+        Host.Fresh();
+        var r = Renderer(Register(null, 3));
+        r.controller.SetVisible(false, "eye");
+        Step();
+        Assert.Equal(Vector3.zero, V(r)[8]);
+        var c = Renderer(Register(null, 3, 1)).controller;
+        Assert.Equal(1, Frame(c, "eye"));
+        Step(6);
+        Assert.Equal((1, 1), (Frame(c), Frame(c, "eye")));
+        Step();
+        Assert.Equal(2, Frame(c, "eye"));
+    }
+
+    [Fact]
+    public void ImagePathShowingAnotherSpriteTakesItsLibraryId()
+    {
+        Host.Fresh();
+        var c = Renderer(Register(null, 4, 0, true)).controller;
+        Assert.Equal(1, c.GetImageNode("eye", true).libraryID);
+        Step();
+        Assert.Equal(0, c.GetImageNode("eye", true).libraryID);
+    }
+
+    [Fact]
     public void StateWalksInHoldAndOutOnEveryController()
     {
         Host.Fresh();
@@ -274,7 +316,7 @@ public class FlAnTests
         var t = go.AddComponent<FlAnTester>();
         var r = go.GetComponent<FlAnRenderer>();
         r.flAnLocation = "FlAn/PlayerFaceAnim1";
-        t.sortingOrder = 4;
+        t.sortingOrder = 4; t.sortingLayer = 1 << 4;
         t.pathFrames = new[] { new FlAnPathFrame { path = "root", frame = 1, frameLabel = "hold" } };
         t.pathVisibles = new[] { new FlAnPathVisible { path = "body", visible = false } };
         t.pathColors = new[] { new FlAnPathColor { path = "eye", color = Color.red } };
@@ -288,6 +330,6 @@ public class FlAnTests
         Assert.Equal(Vector3.zero, v[8]);
         Assert.Equal(Color.red, Mesh(r).colors[4]);
         var mr = go.GetComponent<MeshRenderer>();
-        Assert.Equal((4, "TransparentFX"), (mr.sortingOrder, mr.sortingLayerName));
+        Assert.Equal((4, "Water"), (mr.sortingOrder, mr.sortingLayerName));
     }
 }

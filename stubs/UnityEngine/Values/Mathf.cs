@@ -14,6 +14,7 @@ namespace UnityEngine
         public static float Cos(float f) => MathF.Cos(f);
         public static float Sqrt(float f) => MathF.Sqrt(f);
         public static float Pow(float f, float p) => MathF.Pow(f, p);
+        public static float Log(float f, float p) => (float)Math.Log(f, p);
         public static float Abs(float f) => MathF.Abs(f);
         public static int Abs(int i) => Math.Abs(i);
         public static float Floor(float f) => MathF.Floor(f);

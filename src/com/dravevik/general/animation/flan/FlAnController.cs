@@ -555,12 +555,12 @@ namespace com.dravevik.general.animation.flan
                 {
                     // A slot is cleared only while it still holds this node, since the same path
                     // may already hold a newer node.
-                    if (node1.pathID < _flAnClip.maxRef && _displayListTimelineReferenceable[node1.pathID] == node1)
+                    if (node1.pathID <= _flAnClip.maxRef && _displayListTimelineReferenceable[node1.pathID] == node1)
                     {
                         _displayListTimelineReferenceable[node1.pathID] = null;
                         _displayListImageReferenceable[node1.pathID] = null;
                     }
-                    else if (node1.pathID < _flAnClip.maxNonRef && _displayListTimelineNonReferenceable[node1.pathID] == node1)
+                    else if (node1.pathID <= _flAnClip.maxNonRef && _displayListTimelineNonReferenceable[node1.pathID] == node1)
                     {
                         _displayListTimelineNonReferenceable[node1.pathID] = null;
                         _displayListImageNonReferenceable[node1.pathID] = null;
@@ -674,7 +674,7 @@ namespace com.dravevik.general.animation.flan
         }
 
         /// <summary>
-        /// Only the referenceable list is searched, and IDs at or above maxRef are rejected, so
+        /// Only the referenceable list is searched, and IDs above maxRef are rejected, so
         /// non-referenceable paths cannot be reached through the public APIs.
         /// </summary>
         private FlAnTimelineNode GetTimelineNodeByPathID(int pathID)
@@ -683,7 +683,7 @@ namespace com.dravevik.general.animation.flan
             {
                 return null;
             }
-            if (pathID >= _flAnClip.maxRef)
+            if (pathID > _flAnClip.maxRef)
             {
                 return null;
             }
@@ -696,7 +696,7 @@ namespace com.dravevik.general.animation.flan
             {
                 return null;
             }
-            if (pathID >= _flAnClip.maxRef)
+            if (pathID > _flAnClip.maxRef)
             {
                 return null;
             }
@@ -824,8 +824,7 @@ namespace com.dravevik.general.animation.flan
             FlAnImageNode imageNode = _displayListImageReferenceable[pathID];
             if (imageNode == null)
             {
-                // A new node is never marked active during this pass, so the next sweep removes it
-                // even when the layer is still present.
+                // A new node starts active (the field's default), so the next sweep keeps it.
                 FlAnImageNode component = new FlAnImageNode();
                 component.libraryID = imageID;
                 component.pathID = pathID;
@@ -849,6 +848,7 @@ namespace com.dravevik.general.animation.flan
             }
             else
             {
+                imageNode.libraryID = imageID;
                 imageNode.isActive = true;
             }
         }

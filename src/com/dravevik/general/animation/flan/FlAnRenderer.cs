@@ -70,7 +70,7 @@ namespace com.dravevik.general.animation.flan
     /// </summary>
     private float _boilFrameCounter = 10;
     private float _boilFrameRate = 12;
-    private float _boilFrameTime = 100;
+    private float _boilFrameTime = 1 / 12f;
     
     private float _boilSize;
     private bool _isBoiling;
@@ -145,7 +145,7 @@ namespace com.dravevik.general.animation.flan
           // Moving the start index shifts which offset each vertex takes, so the whole drawing
           // jitters one step at a time.
           _startBoilId++;
-          if (_startBoilId >= _boils.Length)
+          if (_startBoilId >= _boilsNum)
             _startBoilId = 0;
         }
       }
@@ -367,7 +367,7 @@ namespace com.dravevik.general.animation.flan
       var isVisible = true;
       if (null != imageNode)
       {
-        imageNode.transform = affineTransform;
+        imageNode.transform.CopyFrom(affineTransform);
         if (imageNode.bHasSetColor)
           color *= imageNode.color;
         

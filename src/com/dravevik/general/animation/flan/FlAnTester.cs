@@ -50,9 +50,9 @@ namespace com.dravevik.general.animation.flan
       _flAnRenderer.PreRender += PreRender;
       _flAnRenderer.CreateMesh();
       _flAnRenderer.SortingOrder = sortingOrder;
-      // The LayerMask value is passed straight in as a layer index, so the default value of 1
-      // resolves to layer 1.
-      _flAnRenderer.SortingLayerName = LayerMask.LayerToName(sortingLayer);
+      // The LayerMask value is a bit mask, so it is turned into its layer index first; the default
+      // value of 1 resolves to layer 0.
+      _flAnRenderer.SortingLayerName = LayerMask.LayerToName((int)Mathf.Log(sortingLayer, 2));
       _flAnRenderer.controller.frameRate = frameRate;
       _flAnRenderer.BoilSize = boilSize;
       _flAnRenderer.BoilFrameRate = boilFrameRate;
@@ -63,7 +63,7 @@ namespace com.dravevik.general.animation.flan
       // Runs inside Render before the mesh is rebuilt, so inspector edits take effect in the same
       // frame.
       _flAnRenderer.SortingOrder = sortingOrder;
-      _flAnRenderer.SortingLayerName = LayerMask.LayerToName(sortingLayer);
+      _flAnRenderer.SortingLayerName = LayerMask.LayerToName((int)Mathf.Log(sortingLayer, 2));
 
       if (_flAnRenderer != null && _flAnRenderer.controller != null)
       {
